@@ -1,0 +1,11 @@
+using System;
+
+namespace Neurotec.Biometrics
+{
+	[Serializable]
+	public enum NMFusionType
+	{
+		FuseAlways = 0,
+		SelectByFaceThenFuse = 1
+	}
+}
