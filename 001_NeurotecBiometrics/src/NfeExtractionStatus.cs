@@ -12,6 +12,7 @@ namespace Neurotec.Biometrics
       /// The template was created successfully.
       /// </summary>
       TemplateCreated = 1,
+      ObjectNotFound = 2,
 
       /// <summary>
       /// The fingerprint does not have enough minutiae points.

@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using Neurotec;
-using Neurotec.IO;
-using Neurotec.Collections;
 
 #pragma warning disable 0618
 

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.IO;
-using Neurotec.IO;
 
 namespace Neurotec.Biometrics
 {

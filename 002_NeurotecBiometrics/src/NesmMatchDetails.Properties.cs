@@ -1,4 +1,3 @@
-using Neurotec.IO;
 using System;
 using System.Runtime.InteropServices;
 using System.IO;

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using Neurotec;
-using Neurotec.IO;
-using Neurotec.Collections;
 
 #pragma warning disable 0618
 

@@ -308,7 +308,7 @@ namespace Neurotec.Images
 					try
 					{
 						IntPtr pe;
-						NPalette nativePalette = image.Palette;
+						NImage.ImagePalette nativePalette = image.Palette;
 						if (nativePalette == null)
 						{
 							pe = IntPtr.Zero;

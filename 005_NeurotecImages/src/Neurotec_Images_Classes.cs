@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using Neurotec.Runtime;
 
 namespace Neurotec.Images
 {

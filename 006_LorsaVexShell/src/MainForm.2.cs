@@ -19,7 +19,6 @@ using System.Drawing.Printing;
 using Microsoft.AspNetCore.Http.Connections;
 using Timer = System.Windows.Forms.Timer;
 using Sentry;
-using Neurotec.Plugins;
 using LorsaVex.Shell.Classes;
 using WebCam_Capture;
 

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.SignalR.Client;
 using Neurotec;
 using Neurotec.Biometrics;
-using Neurotec.Biometrics.Gui;
 using Neurotec.Images;
 using Newtonsoft.Json;
 using Sentry;
@@ -15,14 +14,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
-using LorsaVex.Shell.Properties;
-using PelriDor.LorsaVex_Schil_Services;
 using System.ComponentModel;
 using System.Security.Cryptography;
-using LorsaVex_Schil.LorsaVex_Schil_Services;
 using Ionic.Zip;
 using WebCam_Capture;
 using System.Management;
+using LorsaVex.Shell.Classes;
 
 namespace LorsaVex.Shell
 {

@@ -4,6 +4,7 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Windows.Forms;
 using ZXing;
+using LorsaVex.Shell.Classes;
 
 namespace LorsaVex.Shell
 {

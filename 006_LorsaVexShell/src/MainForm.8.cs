@@ -1,8 +1,4 @@
 using Neurotec.Biometrics;
-using Neurotec.Biometrics.Extractors;
-using Neurotec.Biometrics.Gui;
-using Neurotec.Biometrics.Matchers;
-using Neurotec.Biometrics.Templates;
 using Neurotec.DeviceManager;
 using Neurotec.Licensing;
 using Neurotec.Images;
@@ -16,10 +12,6 @@ using System.Windows.Forms;
 using PelriDor;
 using LorsaVex.Shell.Classes;
 using WebCam_Capture;
-using static LorsaVex.Shell.Classes.GlobalVariableClass;
-using static LorsaVex.Shell.Classes.printerBarcodeClass;
-using static LorsaVex.Shell.Classes.S800LabelPrinterClass;
-using static LorsaVex.Shell.Classes.zoomUrlClass;
 
 
 namespace LorsaVex.Shell

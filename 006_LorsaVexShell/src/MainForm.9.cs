@@ -8,10 +8,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
 using ZXing;
-using SignalR_Client;
 
 using System.Net.Http;
-using System.Web.Helpers;
 using Microsoft.AspNetCore.SignalR.Client;
 using System.Runtime.CompilerServices;
 using System.Numerics;
@@ -20,14 +18,8 @@ using System.Media;
 using Neurotec.Images;
 using Sentry;
 using Neurotec.Biometrics;
-using Neurotec.Media;
-using Neurotec.Biometrics.Client;
-using Html2Pdf;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
 using Ionic.Zip;
 using System.Drawing.Imaging;
-using Neurotec.Biometrics.Gui;
 
 namespace LorsaVex.Shell {
     public partial class MainForm : Form {

@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.AspNetCore.Http.Connections.Client;
 
 using Neurotec.Biometrics;
-using Neurotec.Biometrics.Gui;
 using Neurotec.Images;
 using System.Xml.Linq;
 using System.Diagnostics;
@@ -113,7 +112,7 @@ namespace LorsaVex.Shell
                             if (string.IsNullOrWhiteSpace(processFilename))
                             {
                                 startedBrowser="chrome";
-                                processFilename = LorsaVex.Shell.Functions.getProcessFilename();
+                                processFilename = Functions.getProcessFilename();
                             }
                             browserProcess.StartInfo.FileName = processFilename;
                             browserProcess.Start();
@@ -190,7 +189,7 @@ namespace LorsaVex.Shell
                 }
                 else
                 {
-                    settings = XDocument.Load(settingFile);
+                    settings = XDocument.Parse(File.ReadAllText(settingFile));
                 }
             }
             catch (Exception ex)

@@ -1,0 +1,9 @@
+using System.Drawing.Printing;
+
+namespace LorsaVex.Shell.Classes
+{
+    public class CashRegisterTicketClassDocument : PrintDocument
+    {
+        public CashRegisterTicketClass CashRegisterTicketClass { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace LorsaVex.Shell.Classes
+{
+    public enum VersionType
+    {
+        Local,
+        Test,
+        Good,
+        Azure,
+        Forced
+    }
+}

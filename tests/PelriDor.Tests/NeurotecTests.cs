@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Neurotec.Biometrics;
+using Neurotec.DeviceManager;
+using Neurotec.Images;
+using Xunit;
+
+namespace PelriDor.Tests
+{
+    // The finger path as MainForm walks it, on the stand-in scanner and engine (stubs/NeurotecEngine).
+    public class NeurotecTests
+    {
+        private const int Size = 256;
+
+        // A ridge pattern like a finger: confocal ellipses round two foci chosen by the seed; noise > 0 adds grain.
+        private static byte[] Finger(int seed, int noise)
+        {
+            Random foci = new Random(seed), grain = new Random(seed + 1000);
+            double x1 = foci.Next(Size), y1 = foci.Next(Size), x2 = foci.Next(Size), y2 = foci.Next(Size);
+            byte[] pixels = new byte[Size * Size];
+            for (int y = 0; y < Size; y++)
+                for (int x = 0; x < Size; x++)
+                {
+                    double r = Math.Sqrt((x - x1) * (x - x1) + (y - y1) * (y - y1)) + Math.Sqrt((x - x2) * (x - x2) + (y - y2) * (y - y2));
+                    double v = 128 + 90 * Math.Sin(r * Math.PI / 9) + (noise > 0 ? grain.Next(-noise, noise + 1) : 0);
+                    pixels[y * Size + x] = (byte)Math.Max(0, Math.Min(255, v));
+                }
+            return pixels;
+        }
+
+        // Lays the images on the stand-in scanner one by one and returns clones of what ImageScanned delivered.
+        private static List<NGrayscaleImage> Scan(params byte[][] fingers)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "fingers-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("STANDIN_FINGER_DIR", dir);
+            for (int i = 0; i < fingers.Length; i++)
+            {
+                string tmp = Path.Combine(dir, i + ".tmp");
+                using (FileStream f = File.Create(tmp))
+                {
+                    byte[] header = System.Text.Encoding.ASCII.GetBytes("P5\n" + Size + " " + Size + "\n255\n");
+                    f.Write(header, 0, header.Length);
+                    f.Write(fingers[i], 0, fingers[i].Length);
+                }
+                File.Move(tmp, Path.Combine(dir, i.ToString("D2") + ".pgm"));
+            }
+
+            List<NGrayscaleImage> scanned = new List<NGrayscaleImage>();
+            int placed = 0;
+            using (ManualResetEvent done = new ManualResetEvent(false))
+            using (FPScannerMan scannerMan = new FPScannerMan(null))
+            {
+                Assert.Single(scannerMan.Scanners);
+                FPScanner scanner = scannerMan.Scanners[0];
+                Assert.Equal("Stand-in scanner (SN1)", scanner.Id);
+                scanner.FingerPlaced += (s, e) => placed++;
+                scanner.ImageScanned += (s, ea) =>
+                {
+                    scanned.Add((NGrayscaleImage)ea.Image.Clone());
+                    if (scanned.Count == fingers.Length) done.Set();
+                };
+                scanner.StartCapturing();
+                Assert.True(done.WaitOne(20000), "the scanner delivered " + scanned.Count + " of " + fingers.Length + " fingers");
+                scanner.StopCapturing();
+            }
+            Assert.Equal(fingers.Length, placed);
+            Assert.Empty(Directory.GetFiles(dir));
+            Directory.Delete(dir);
+            return scanned;
+        }
+
+        private static NFRecord Extract(NGrayscaleImage image, out NfeExtractionStatus status)
+        {
+            return new NFExtractor().Extract(image, NFPosition.Unknown, NFImpressionType.LiveScanPlain, out status);
+        }
+
+        [Fact]
+        public void ScannedFingerIsFoundAmongOthersAndNotADifferentOne()
+        {
+            List<NGrayscaleImage> images = Scan(Finger(1, 0), Finger(2, 0), Finger(3, 0), Finger(2, 25), Finger(4, 0));
+
+            byte[] pixels = new byte[Size * Size];
+            System.Runtime.InteropServices.Marshal.Copy(images[1].Pixels, pixels, 0, pixels.Length);
+            Assert.Equal(Finger(2, 0), pixels);
+            using (System.Drawing.Bitmap bitmap = images[1].ToBitmap())
+            {
+                Assert.Equal(Size, bitmap.Width);
+                Assert.Equal(Finger(2, 0)[Size + 5], bitmap.GetPixel(5, 1).R);
+            }
+
+            List<byte[]> known = new List<byte[]>();
+            for (int i = 0; i < 3; i++)
+            {
+                NfeExtractionStatus status;
+                known.Add(Extract(images[i], out status).Save());
+                Assert.Equal(NfeExtractionStatus.TemplateCreated, status);
+            }
+
+            NFMatcher matcher = new NFMatcher();
+            int[] Identify(NGrayscaleImage probe)
+            {
+                NfeExtractionStatus status;
+                NFRecord template = Extract(probe, out status);
+                Assert.Equal(NfeExtractionStatus.TemplateCreated, status);
+                int[] scores = new int[known.Count];
+                matcher.IdentifyStart(template.Save());
+                for (int i = 0; i < known.Count; i++) scores[i] = matcher.IdentifyNext(known[i]);
+                matcher.IdentifyEnd();
+                return scores;
+            }
+
+            int[] same = Identify(images[3]);
+            Assert.True(same[1] > 0, "same finger scored " + same[1]);
+            Assert.Equal(0, same[0]);
+            Assert.Equal(0, same[2]);
+            Assert.Equal(new[] { 0, 0, 0 }, Identify(images[4]));
+        }
+
+        [Fact]
+        public void BlankImageGivesObjectNotFound()
+        {
+            byte[] blank = new byte[Size * Size];
+            for (int i = 0; i < blank.Length; i++) blank[i] = 200;
+            NGrayscaleImage image = Scan(blank)[0];
+
+            NfeExtractionStatus status;
+            Assert.Null(Extract(image, out status));
+            Assert.Equal(NfeExtractionStatus.ObjectNotFound, status);
+        }
+    }
+}
