@@ -233,7 +233,7 @@ namespace LorsaVex.Shell
                             var bonPrinterPaperName = Functions.TryGetAddElementValue(settingselement, "CashDrawerPrinterPaperName", "");
                             int.TryParse(Functions.TryGetAddElementValue(settingselement, "CashDrawerPrinterPaperWidth", ""), out int settingPaperWidth);
                             int.TryParse(Functions.TryGetAddElementValue(settingselement, "CashDrawerPrinterPaperHeight", ""), out int settingPaperHeight);
-                            var printDocument = new PrintDocument();
+                            var printDocument = new MyPrintClass();
                             printDocument.PrintPage += new PrintPageEventHandler(printBon_Print);
                             printDocument.PrinterSettings.PrinterName = bonPrinterName;
                             if (settingPaperWidth > 0 && settingPaperHeight > 0)

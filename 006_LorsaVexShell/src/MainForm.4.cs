@@ -262,7 +262,7 @@ namespace LorsaVex.Shell
                 Font drawFont = new Font(fontName, fontSize);
 
                 Pen blackPen = new Pen(Color.Black, 1);
-                StringFormat strFormat = new StringFormat();
+                StringFormat strFormat = new StringFormat(StringFormatFlags.NoClip);
                 strFormat.Alignment = StringAlignment.Far;
 
                 dc.DrawString(data.LicenseName, drawFont, drawBrush, left, verticalStep);
@@ -390,7 +390,7 @@ namespace LorsaVex.Shell
                 Font drawFont = new Font(fontName, fontSize, FontStyle.Bold);
 
                 Pen blackPen = new Pen(Color.Black, 1);
-                StringFormat strFormat = new StringFormat();
+                StringFormat strFormat = new StringFormat(StringFormatFlags.NoClip);
                 strFormat.Alignment = StringAlignment.Far;
 
                 dc.DrawString(data.CashRegisterTicketClass.LicenseName, drawFont, drawBrush, left, verticalStep);

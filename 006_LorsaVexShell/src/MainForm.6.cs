@@ -246,6 +246,7 @@ namespace LorsaVex.Shell
 
                             if (string.IsNullOrWhiteSpace(portName))
                             {
+                                lastReaderPort = sp.PortName;
                                 Task.Factory.StartNew(() => messageReceived("TourniquetOpen"));
                             }
                             else

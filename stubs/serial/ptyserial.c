@@ -12,6 +12,23 @@
 
 static int lines[1024];
 
+/* And ReadExisting on an empty port gives "" as on Windows: Mono asks FIONREAD, then polls ReadTimeout long
+ * and throws; a poll right after FIONREAD found a pty empty returns at once, so 0 bytes are read. */
+#include <poll.h>
+static char empty[1024];
+
+int poll(struct pollfd *fds, nfds_t n, int timeout)
+{
+    static int (*real_poll)(struct pollfd *, nfds_t, int);
+    if (!real_poll) real_poll = (int (*)(struct pollfd *, nfds_t, int))dlsym(RTLD_NEXT, "poll");
+    if (n == 1 && fds[0].fd >= 0 && fds[0].fd < 1024 && empty[fds[0].fd]) {
+        empty[fds[0].fd] = 0;
+        fds[0].revents = fds[0].events & POLLIN;
+        return 1;
+    }
+    return real_poll(fds, n, timeout);
+}
+
 int ioctl(int fd, unsigned long request, ...)
 {
     static int (*real_ioctl)(int, unsigned long, ...);
@@ -22,6 +39,7 @@ int ioctl(int fd, unsigned long request, ...)
     if (!real_ioctl) real_ioctl = (int (*)(int, unsigned long, ...))dlsym(RTLD_NEXT, "ioctl");
 
     int rc = real_ioctl(fd, request, arg);
+    if (fd >= 0 && fd < 1024) empty[fd] = rc == 0 && request == FIONREAD && *(int *)arg == 0 && isatty(fd);
     if (rc == -1 && (errno == ENOTTY || errno == EINVAL) && fd >= 0 && fd < 1024 && isatty(fd) &&
         (request == TIOCMGET || request == TIOCMSET || request == TIOCMBIS || request == TIOCMBIC)) {
         int *bits = arg;
