@@ -185,6 +185,7 @@ namespace LorsaVex.Shell
         {
             try
             {
+                if (hubConnection != null) await hubConnection.DisposeAsync().ConfigureAwait(false);
                 hubConnection = new HubConnectionBuilder()
                     .WithUrl(Functions.apiUrl + "shellhub?hardwareId=" + hardwareId)
                     .WithAutomaticReconnect()

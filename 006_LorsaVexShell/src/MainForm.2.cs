@@ -414,7 +414,7 @@ namespace LorsaVex.Shell
                             }
                             else if (message.StartsWith("lorsaVexKey", StringComparison.Ordinal))
                             {
-                                lorsaVexKey = message.Substring(15);
+                                lorsaVexKey = message.Substring(11);
                             }
                             else if (message.StartsWith("CheckUpdateShell", StringComparison.Ordinal))
                             {

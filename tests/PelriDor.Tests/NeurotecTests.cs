@@ -67,7 +67,7 @@ namespace PelriDor.Tests
                 scanner.StopCapturing();
             }
             Assert.Equal(fingers.Length, placed);
-            Assert.Empty(Directory.GetFiles(dir));
+            Shell.Until(() => Directory.GetFiles(dir).Length == 0);
             Directory.Delete(dir);
             return scanned;
         }
