@@ -354,7 +354,7 @@ namespace LorsaVex.Shell
                     tourniquetIsOpen = false;
                     if (requestTourniquetOpen)
                     {
-                        TourniquetOpen(lastXElement);
+                        TourniquetOpen(lastXElement, false);
                     }
                 }
             }

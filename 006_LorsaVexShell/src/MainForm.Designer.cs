@@ -24,7 +24,7 @@ namespace LorsaVex.Shell
             this.restartToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.timerTourniquet = new System.Timers.Timer();
-            this.timerCheckOpen = new System.Windows.Forms.Timer(this.components);
+            this.timerCheckOpen = new System.Timers.Timer();
             this.contextMenuStrip.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.timerTourniquet)).BeginInit();
             this.SuspendLayout();
@@ -70,7 +70,8 @@ namespace LorsaVex.Shell
             // timerCheckOpen
             // 
             this.timerCheckOpen.Interval = 1000;
-            this.timerCheckOpen.Tick += new System.EventHandler(this.timerCheckOpen_Tick);
+            this.timerCheckOpen.SynchronizingObject = this;
+            this.timerCheckOpen.Elapsed += new System.Timers.ElapsedEventHandler(this.timerCheckOpen_Tick);
             // 
             // MainForm
             // 
@@ -95,6 +96,6 @@ namespace LorsaVex.Shell
         private System.Windows.Forms.ToolStripMenuItem restartToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
         private System.Timers.Timer timerTourniquet;
-        private System.Windows.Forms.Timer timerCheckOpen;
+        private System.Timers.Timer timerCheckOpen;
     }
 }

@@ -29,6 +29,15 @@ int poll(struct pollfd *fds, nfds_t n, int timeout)
     return real_poll(fds, n, timeout);
 }
 
+/* A pty keeps 8 data bits and no parity, and glibc then reports EINVAL; a real port takes 7 bits or parity. */
+int tcsetattr(int fd, int action, const struct termios *t)
+{
+    static int (*real_tcsetattr)(int, int, const struct termios *);
+    if (!real_tcsetattr) real_tcsetattr = (int (*)(int, int, const struct termios *))dlsym(RTLD_NEXT, "tcsetattr");
+    int rc = real_tcsetattr(fd, action, t);
+    return rc == -1 && errno == EINVAL && isatty(fd) ? 0 : rc;
+}
+
 int ioctl(int fd, unsigned long request, ...)
 {
     static int (*real_ioctl)(int, unsigned long, ...);
