@@ -19,7 +19,7 @@ namespace WebCam_Capture
     public class WebCamCapture : IDisposable
     {
         private static readonly string[] imageExtensions = { ".jpg", ".jpeg", ".png", ".bmp", ".gif" };
-        private readonly Timer timer = new Timer();
+        private readonly System.Threading.Timer timer;
         private string[] frames = new string[0];
         private int frameIndex;
 
@@ -29,7 +29,10 @@ namespace WebCam_Capture
 
         public WebCamCapture()
         {
-            timer.Tick += Timer_Tick;
+            // A Forms Timer never ticks under Mono while the program's main form is hidden: tick through a control of this thread
+            Control invoker = new Control();
+            invoker.CreateControl();
+            timer = new System.Threading.Timer(state => invoker.BeginInvoke(new EventHandler(Timer_Tick), this, EventArgs.Empty));
         }
 
         private static string FrameDir
@@ -43,13 +46,13 @@ namespace WebCam_Capture
                 ? Directory.GetFiles(FrameDir).Where(f => imageExtensions.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f, StringComparer.Ordinal).ToArray()
                 : new string[0];
             frameIndex = 0;
-            timer.Interval = Math.Max(1, TimeToCapture_milliseconds);
-            timer.Start();
+            timer.Change(0, Math.Max(1, TimeToCapture_milliseconds));
         }
 
         public void Stop()
         {
-            timer.Stop();
+            frames = new string[0];
+            timer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
         }
 
         public void Settings()

@@ -107,7 +107,7 @@ namespace PelriDor.Tests
 
         public void Dispose()
         {
-            if (!Form.IsDisposed) Form.Invoke(new Action(() => Application.ExitThread()));
+            if (!Form.IsDisposed) Form.Invoke(new Action(Form.Close));
             ui.Join(10000);
             File.Delete(SettingFile);
         }
