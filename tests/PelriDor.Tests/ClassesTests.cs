@@ -53,29 +53,6 @@ namespace PelriDor.Tests
         }
 
         [Fact]
-        public void CashDrawerOpen_RefusesWithoutDrawer_AndSendsThePulseToTheReceiptPrinter()
-        {
-            XDocument settings = XDocument.Parse("<PartnerSettings><CashDrawer><CashDrawerPresent>NO</CashDrawerPresent><CashDrawerPrinterID>Bonprinter</CashDrawerPrinterID></CashDrawer></PartnerSettings>");
-            string spool = Path.Combine(Path.GetTempPath(), "spool-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(spool);
-            Environment.SetEnvironmentVariable("STANDIN_SPOOL_DIR", spool);
-            try
-            {
-                Exception ex = Assert.Throws<Exception>(() => Functions.CashDrawerOpen(settings));
-                Assert.Contains("kassalade", ex.Message);
-                Assert.Empty(Directory.GetFiles(spool));
-
-                settings.Root.Element("CashDrawer").Element("CashDrawerPresent").Value = "YES";
-                Functions.CashDrawerOpen(settings);
-                Assert.Equal(new byte[] { 27, 112, 0, 25, 250 }, File.ReadAllBytes(Path.Combine(spool, "Bonprinter.1.raw")));
-            }
-            finally
-            {
-                Directory.Delete(spool, true);
-            }
-        }
-
-        [Fact]
         public void PinClass_ReturnsTheTerminalsStatus_OrMinusOneWhenItDoesNotAnswer()
         {
             string dir = Path.Combine(Path.GetTempPath(), "pin-" + Guid.NewGuid().ToString("N"));

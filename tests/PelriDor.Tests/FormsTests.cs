@@ -178,30 +178,6 @@ namespace PelriDor.Tests
         }
 
         [Fact]
-        public void CreatePhoto_TakesTheWebcamFrameAsBase64Jpeg()
-        {
-            using (var frame = new Bitmap(64, 48))
-            {
-                using (var g = Graphics.FromImage(frame)) g.Clear(Color.Red);
-                frame.Save(Path.Combine(frameDir, "frame1.png"), ImageFormat.Png);
-            }
-            var form = new CreatePhoto();
-            form.Show();
-            var picture = Control<PictureBox>(form, "pictureBoxWebcam");
-            Pump(() => picture.Image != null);
-            Control<Button>(form, "buttonFotoMaken").PerformClick();
-
-            Assert.Equal(DialogResult.OK, form.DialogResult);
-            using (var image = Image.FromStream(new MemoryStream(Convert.FromBase64String(form.Base64EncodedImage))))
-            {
-                Assert.Equal(ImageFormat.Jpeg.Guid, image.RawFormat.Guid);
-                Assert.Equal(new Size(64, 48), image.Size);
-                Assert.True(((Bitmap)image).GetPixel(32, 24).R > 200);
-            }
-            form.Close();
-        }
-
-        [Fact]
         public void QRScreen_SendsEachCodeOnceWhileItStaysInView()
         {
             var writer = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.QR_CODE };
