@@ -29,6 +29,15 @@ int poll(struct pollfd *fds, nfds_t n, int timeout)
     return real_poll(fds, n, timeout);
 }
 
+/* A closed fd's number is used again by the next port: it starts with no such mark. */
+int close(int fd)
+{
+    static int (*real_close)(int);
+    if (!real_close) real_close = (int (*)(int))dlsym(RTLD_NEXT, "close");
+    if (fd >= 0 && fd < 1024) empty[fd] = 0;
+    return real_close(fd);
+}
+
 /* A pty keeps 8 data bits and no parity, and glibc then reports EINVAL; a real port takes 7 bits or parity. */
 int tcsetattr(int fd, int action, const struct termios *t)
 {
