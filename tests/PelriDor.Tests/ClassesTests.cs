@@ -63,14 +63,12 @@ namespace PelriDor.Tests
                 // terminal: answers 0 for the amount 12.50, 99 for anything else
                 using (Process terminal = Terminal(dir + "/COM5", "read -r a; if [ \"$a\" = 12.50 ]; then echo 0; else echo 99; fi; sleep 30"))
                 {
-                    Assert.Equal(0, PinClass.SetPin("12.50", dir + "/COM5"));
-                    terminal.Kill();
+                    try { Assert.Equal(0, PinClass.SetPin("12.50", dir + "/COM5")); } finally { terminal.Kill(); }
                 }
                 PinClass.TimeOut = 300;
                 using (Process terminal = Terminal(dir + "/COM6", "sleep 30"))
                 {
-                    Assert.Equal(-1, PinClass.SetPin("12.50", dir + "/COM6"));
-                    terminal.Kill();
+                    try { Assert.Equal(-1, PinClass.SetPin("12.50", dir + "/COM6")); } finally { terminal.Kill(); }
                 }
             }
             finally
