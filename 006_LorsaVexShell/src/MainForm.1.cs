@@ -258,70 +258,66 @@ namespace LorsaVex.Shell
         {
             try
             {
-                XElement element = settings.Root.Elements("Magneetkaart" + layout).FirstOrDefault();
-                if (element == null)
-                {
-                    element = new XElement("Magneetkaart" + layout);
-                    settings.Root.Add(element);
-                }
-                Func<string, string, string> text = (name, value) => Functions.TryGetAddElementValue(element, name, value);
-                Func<string, int, int> number = (name, value) => int.TryParse(text(name, value.ToString()), out int result) ? result : value;
-                Func<string, bool> flag = name => bool.TryParse(text(name, false.ToString()), out bool result) && result;
+                XElement element = SettingsXml.Element(settings, "Magneetkaart" + layout);
+                // De standaardwaarden zijn die van een nieuwe layout in SettingsPrintMagneetkaartForm
+                Func<string, string> text = name => Functions.TryGetAddElementValue(element, name, SettingsPrintMagneetkaartForm.Standaard(name));
+                Func<string, int> number = name => int.TryParse(text(name), out int result) ? result : int.Parse(SettingsPrintMagneetkaartForm.Standaard(name));
+                Func<string, bool> flag = name => bool.TryParse(text(name), out bool result) && result;
 
-                MKfontName = text("fontName", "Arial");
-                MKfontSize = number("fontSize", 10);
+                MKfontName = text("fontName");
+                MKfontSize = number("fontSize");
                 MKfontB = flag("fontB");
                 MKfontU = flag("fontU");
                 MKfontI = flag("fontI");
                 MKfontS = flag("fontS");
-                MKfontColorA = number("fontColorA", 255);
-                MKfontColorR = number("fontColorR", 0);
-                MKfontColorG = number("fontColorG", 0);
-                MKfontColorB = number("fontColorB", 0);
-                MKleft = number("left", 0);
-                MKtop = number("top", 0);
-                MKwidth = number("width", 342);
-                MKheight = number("height", 216);
-                MKbackground = text("background", "");
-                MKshowName = text("showName", "");
-                MKnaamX = number("naamX", 0);
-                MKnaamY = number("naamY", 0);
+                MKfontColorA = number("fontColorA");
+                MKfontColorR = number("fontColorR");
+                MKfontColorG = number("fontColorG");
+                MKfontColorB = number("fontColorB");
+                MKleft = number("left");
+                MKtop = number("top");
+                MKwidth = number("width");
+                MKheight = number("height");
+                MKbackground = text("background");
+                MKshowName = text("showName");
+                MKnaamX = number("naamX");
+                MKnaamY = number("naamY");
                 MKshowAddress = flag("showAddress");
-                MKadresX = number("adresX", 0);
-                MKadresY = number("adresY", 0);
+                MKadresX = number("adresX");
+                MKadresY = number("adresY");
                 MKshowPCCity = flag("showPCCity");
-                MKpcwoonplaatsX = number("pcwoonplaatsX", 0);
-                MKpcwoonplaatsY = number("pcwoonplaatsY", 0);
+                MKpcwoonplaatsX = number("pcwoonplaatsX");
+                MKpcwoonplaatsY = number("pcwoonplaatsY");
                 MKshowLastname = flag("showLastname");
-                MKachternaamX = number("achternaamX", 0);
-                MKachternaamY = number("achternaamY", 0);
+                MKachternaamX = number("achternaamX");
+                MKachternaamY = number("achternaamY");
                 MKshowBirthday = flag("showBirthday");
-                MKgebdatumX = number("gebdatumX", 0);
-                MKgebdatumY = number("gebdatumY", 0);
+                MKgebdatumX = number("gebdatumX");
+                MKgebdatumY = number("gebdatumY");
                 MKshowCode = flag("showCode");
-                MKnummerX = number("nummerX", 0);
-                MKnummerY = number("nummerY", 0);
+                MKnummerX = number("nummerX");
+                MKnummerY = number("nummerY");
                 MKshowPrefix = flag("showPrefix");
-                MKtussenX = number("tussenX", 0);
-                MKtussenY = number("tussenY", 0);
+                MKtussenX = number("tussenX");
+                MKtussenY = number("tussenY");
                 MKshowFirstname = flag("showFirstname");
-                MKvoornaamX = number("voornaamX", 0);
-                MKvoornaamY = number("voornaamY", 0);
+                MKvoornaamX = number("voornaamX");
+                MKvoornaamY = number("voornaamY");
                 MKshowPhoto = flag("showPhoto");
-                MKfotoX = number("fotoX", 0);
-                MKfotoY = number("fotoY", 0);
-                MKfotoW = number("fotoW", 50);
-                MKfotoH = number("fotoH", 50);
+                MKfotoX = number("fotoX");
+                MKfotoY = number("fotoY");
+                MKfotoW = number("fotoW");
+                MKfotoH = number("fotoH");
                 MKshowBarcode = flag("showBarcode");
-                MKbarcodeX = number("barcodeX", 0);
-                MKbarcodeY = number("barcodeY", 0);
-                MKbarcodeW = number("barcodeW", 50);
-                MKbarcodeH = number("barcodeH", 50);
+                MKbarcodeX = number("barcodeX");
+                MKbarcodeY = number("barcodeY");
+                MKbarcodeW = number("barcodeW");
+                MKbarcodeH = number("barcodeH");
                 MKshowQR = flag("showQR");
-                MKqrX = number("qrX", 0);
-                MKqrY = number("qrY", 0);
-                MKqrW = number("qrW", 50);
-                MKqrH = number("qrH", 50);
+                MKqrX = number("qrX");
+                MKqrY = number("qrY");
+                MKqrW = number("qrW");
+                MKqrH = number("qrH");
             }
             catch (Exception ex)
             {

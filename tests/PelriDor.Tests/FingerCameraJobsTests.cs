@@ -23,21 +23,12 @@ namespace PelriDor.Tests
             return dir;
         }
 
-        // A finger for the stand-in scanner: ridges round two foci chosen by the seed (seed 0: blank), as an 8-bit PGM.
+        // A finger for the stand-in scanner (NeurotecTests.Finger; seed 0: blank), as an 8-bit PGM.
         private static void LayFinger(string dir, int seed, int noise = 0)
         {
-            Random foci = new Random(seed), grain = new Random(seed + 1000);
-            double x1 = foci.Next(256), y1 = foci.Next(256), x2 = foci.Next(256), y2 = foci.Next(256);
-            byte[] header = System.Text.Encoding.ASCII.GetBytes("P5\n256 256\n255\n"), pgm = new byte[header.Length + 256 * 256];
-            header.CopyTo(pgm, 0);
-            for (int i = 0; i < 256 * 256; i++)
-            {
-                int x = i % 256, y = i / 256;
-                double r = Math.Sqrt((x - x1) * (x - x1) + (y - y1) * (y - y1)) + Math.Sqrt((x - x2) * (x - x2) + (y - y2) * (y - y2));
-                pgm[header.Length + i] = (byte)(seed == 0 ? 200 : Math.Max(0, Math.Min(255, 128 + 90 * Math.Sin(r * Math.PI / 9) + grain.Next(-noise, noise + 1))));
-            }
+            byte[] pixels = seed == 0 ? Enumerable.Repeat((byte)200, 256 * 256).ToArray() : NeurotecTests.Finger(seed, noise);
             string tmp = Path.Combine(dir, "finger.tmp");
-            File.WriteAllBytes(tmp, pgm);
+            File.WriteAllBytes(tmp, NeurotecTests.Pgm(pixels));
             File.Move(tmp, Path.Combine(dir, DateTime.Now.Ticks + ".pgm"));
             Shell.Until(() => Directory.GetFiles(dir).Length == 0);
         }
@@ -60,7 +51,7 @@ namespace PelriDor.Tests
                 Shell.Until(() => Calls(shell, "/vo/Fingers2").Length == 1);
 
                 shell.Send("ScanFinger5");
-                Shell.Until(() => (bool)shell.Form.Invoke(new Func<bool>(() => Application.OpenForms.OfType<AutoDetectComForm>().Any())));
+                shell.WhenOpen<AutoDetectComForm>();
                 LayFinger(dir, 11);
                 Shell.Until(() => Calls(shell, "/vo/Fingers2").Length == 2);
                 Assert.Equal(5, (int)JObject.Parse((string)Calls(shell, "/vo/Fingers/Add").Single()["body"])["memberId"]);
@@ -98,8 +89,7 @@ namespace PelriDor.Tests
             {
                 int before = shell.Said().Count;
                 shell.Send("CreatePhotoprofiel");
-                CreatePhoto form = null;
-                Shell.Until(() => (form = (CreatePhoto)shell.Form.Invoke(new Func<Form>(() => Application.OpenForms.OfType<CreatePhoto>().FirstOrDefault()))) != null);
+                CreatePhoto form = shell.WhenOpen<CreatePhoto>();
                 Shell.Until(() => (bool)form.Invoke(new Func<bool>(() => form.Controls.Find("pictureBoxWebcam", false).OfType<PictureBox>().Single().Image != null)));
                 form.Invoke(new Action(() => form.Controls.Find("buttonFotoMaken", false).OfType<Button>().Single().PerformClick()));
                 string said = null;

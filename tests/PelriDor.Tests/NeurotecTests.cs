@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Neurotec.Biometrics;
 using Neurotec.DeviceManager;
@@ -15,7 +16,7 @@ namespace PelriDor.Tests
         private const int Size = 256;
 
         // A ridge pattern like a finger: confocal ellipses round two foci chosen by the seed; noise > 0 adds grain.
-        private static byte[] Finger(int seed, int noise)
+        internal static byte[] Finger(int seed, int noise)
         {
             Random foci = new Random(seed), grain = new Random(seed + 1000);
             double x1 = foci.Next(Size), y1 = foci.Next(Size), x2 = foci.Next(Size), y2 = foci.Next(Size);
@@ -30,6 +31,12 @@ namespace PelriDor.Tests
             return pixels;
         }
 
+        // The image as the stand-in scanner reads it: an 8-bit PGM (P5).
+        internal static byte[] Pgm(byte[] pixels)
+        {
+            return System.Text.Encoding.ASCII.GetBytes("P5\n" + Size + " " + Size + "\n255\n").Concat(pixels).ToArray();
+        }
+
         // Lays the images on the stand-in scanner one by one and returns clones of what ImageScanned delivered.
         private static List<NGrayscaleImage> Scan(params byte[][] fingers)
         {
@@ -39,12 +46,7 @@ namespace PelriDor.Tests
             for (int i = 0; i < fingers.Length; i++)
             {
                 string tmp = Path.Combine(dir, i + ".tmp");
-                using (FileStream f = File.Create(tmp))
-                {
-                    byte[] header = System.Text.Encoding.ASCII.GetBytes("P5\n" + Size + " " + Size + "\n255\n");
-                    f.Write(header, 0, header.Length);
-                    f.Write(fingers[i], 0, fingers[i].Length);
-                }
+                File.WriteAllBytes(tmp, Pgm(fingers[i]));
                 File.Move(tmp, Path.Combine(dir, i.ToString("D2") + ".pgm"));
             }
 

@@ -132,7 +132,7 @@ namespace PelriDor.Tests
             }
             var program = Process.Start(new ProcessStartInfo("mono", "PelriDor.exe -noBrowser") { WorkingDirectory = app, UseShellExecute = false });
             var client = new WebClient();
-            Func<string, bool> ask = message => { int before = Said(client, hardwareId).Length; client.UploadString(Shell.Vo + "send/" + hardwareId, message); System.Threading.Thread.Sleep(300); return Said(client, hardwareId).Length > before; };
+            Func<string, bool> ask = message => { int before = Shell.Said(hardwareId).Count; client.UploadString(Shell.Vo + "send/" + hardwareId, message); System.Threading.Thread.Sleep(300); return Shell.Said(hardwareId).Count > before; };
             try
             {
                 Shell.Until(() => ask("IsShellConnected?"), 60);
@@ -154,11 +154,6 @@ namespace PelriDor.Tests
                 File.Delete(zip);
                 Directory.Delete(root, true);
             }
-        }
-
-        static string[] Said(WebClient client, string hardwareId)
-        {
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<string[]>(client.DownloadString(Shell.Vo + "said/" + hardwareId));
         }
     }
 }

@@ -32,6 +32,12 @@ namespace LorsaVex.Shell.Forms_Settings
         private XDocument settings;
         private XElement layout;
 
+        // De standaard van een waarde, zoals een nieuwe layout die krijgt
+        internal static string Standaard(string naam)
+        {
+            return standaardWaarden.Single(x => x.StartsWith(naam + "=")).Substring(naam.Length + 1);
+        }
+
         public SettingsPrintMagneetkaartForm()
         {
             InitializeComponent();
