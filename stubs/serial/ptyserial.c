@@ -13,28 +13,29 @@
 static int lines[1024];
 
 /* And ReadExisting on an empty port gives "" as on Windows: Mono asks FIONREAD, then polls ReadTimeout long
- * and throws; a poll right after FIONREAD found a pty empty returns at once, so 0 bytes are read. */
+ * and throws; the poll that the same thread makes next, on that pty, right after FIONREAD found it empty,
+ * returns at once, so 0 bytes are read. Any other poll or a close of that fd drops the mark. */
 #include <poll.h>
-static char empty[1024];
+static __thread int empty = -1;
 
 int poll(struct pollfd *fds, nfds_t n, int timeout)
 {
     static int (*real_poll)(struct pollfd *, nfds_t, int);
     if (!real_poll) real_poll = (int (*)(struct pollfd *, nfds_t, int))dlsym(RTLD_NEXT, "poll");
-    if (n == 1 && fds[0].fd >= 0 && fds[0].fd < 1024 && empty[fds[0].fd]) {
-        empty[fds[0].fd] = 0;
+    int marked = n == 1 && fds[0].fd == empty;
+    empty = -1;
+    if (marked) {
         fds[0].revents = fds[0].events & POLLIN;
         return 1;
     }
     return real_poll(fds, n, timeout);
 }
 
-/* A closed fd's number is used again by the next port: it starts with no such mark. */
 int close(int fd)
 {
     static int (*real_close)(int);
     if (!real_close) real_close = (int (*)(int))dlsym(RTLD_NEXT, "close");
-    if (fd >= 0 && fd < 1024) empty[fd] = 0;
+    if (fd == empty) empty = -1;
     return real_close(fd);
 }
 
@@ -57,7 +58,7 @@ int ioctl(int fd, unsigned long request, ...)
     if (!real_ioctl) real_ioctl = (int (*)(int, unsigned long, ...))dlsym(RTLD_NEXT, "ioctl");
 
     int rc = real_ioctl(fd, request, arg);
-    if (fd >= 0 && fd < 1024) empty[fd] = rc == 0 && request == FIONREAD && *(int *)arg == 0 && isatty(fd);
+    if (request == FIONREAD) empty = rc == 0 && *(int *)arg == 0 && isatty(fd) ? fd : -1;
     if (rc == -1 && (errno == ENOTTY || errno == EINVAL) && fd >= 0 && fd < 1024 && isatty(fd) &&
         (request == TIOCMGET || request == TIOCMSET || request == TIOCMBIS || request == TIOCMBIC)) {
         int *bits = arg;

@@ -208,8 +208,10 @@ namespace PelriDor.Tests
             {
                 shell.Send("LogIt" + text);
                 shell.Send("GuidCustomer" + text);
-                Shell.Until(() => File.Exists(Log) && File.ReadAllText(Log).Contains(text + Environment.NewLine));
-                Shell.Until(() => File.ReadAllText(Log).Contains("messageReceived(GuidCustomer" + text + "): System.FormatException"));
+                // Read sharing the file: a plain read while the program appends makes its LogIt fail under Mono
+                Func<string> log = () => { using (var reader = new StreamReader(new FileStream(Log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) return reader.ReadToEnd(); };
+                Shell.Until(() => File.Exists(Log) && log().Contains(text + Environment.NewLine));
+                Shell.Until(() => log().Contains("messageReceived(GuidCustomer" + text + "): System.FormatException"));
             }
         }
     }

@@ -44,7 +44,7 @@ namespace PelriDor.Tests
             created.WaitOne(30000);
             if (settingsInner == null)
             {
-                Until(() => File.Exists(SettingFile));
+                Until(() => File.Exists(SettingFile) && File.ReadAllText(SettingFile).Contains("</PartnerSettings>"));
                 HardwareId = System.Xml.Linq.XDocument.Parse(File.ReadAllText(SettingFile)).Root.Element("General").Element("HardwareId").Value;
             }
             Until(() => { Send("IsShellConnected?"); Thread.Sleep(300); return Said().Contains("ShellIsConnected!"); });
@@ -57,7 +57,12 @@ namespace PelriDor.Tests
 
         public List<string> Said()
         {
-            using (var client = new WebClient()) return JsonConvert.DeserializeObject<List<string>>(client.DownloadString(Vo + "said/" + HardwareId));
+            return Said(HardwareId);
+        }
+
+        public static List<string> Said(string hardwareId)
+        {
+            using (var client = new WebClient()) return JsonConvert.DeserializeObject<List<string>>(client.DownloadString(Vo + "said/" + hardwareId));
         }
 
         public static JArray Calls()
@@ -86,11 +91,18 @@ namespace PelriDor.Tests
             return (T)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
         }
 
-        // Closes the first open form of type T once it is shown, on the UI thread.
-        public T CloseWhenOpen<T>(DialogResult result = DialogResult.Cancel) where T : Form
+        // The first open form of type T, once it is shown.
+        public T WhenOpen<T>() where T : Form
         {
             T form = null;
             Until(() => (form = (T)Form.Invoke(new Func<T>(() => Application.OpenForms.OfType<T>().FirstOrDefault()))) != null);
+            return form;
+        }
+
+        // Closes the first open form of type T once it is shown, on the UI thread.
+        public T CloseWhenOpen<T>(DialogResult result = DialogResult.Cancel) where T : Form
+        {
+            T form = WhenOpen<T>();
             Form.Invoke(new Action(() => { form.DialogResult = result; form.Close(); }));
             return form;
         }
