@@ -82,12 +82,12 @@ namespace Neurotec.Biometrics
       [DllImport("NExtractors", EntryPoint = "NleGeneralizeEx")]
       private static extern int NleGeneralizeEx(IntPtr extractor, int templateCount, [In] IntPtr[] arHTemplates, out NleExtractionStatus status, out int baseTemplateIndex, out IntPtr hTemplate);
 
-      public NLExtractor FromHandle(IntPtr handle)
+      public static NLExtractor FromHandle(IntPtr handle)
       {
          return FromHandle(handle, true);
       }
 
-      public NLExtractor FromHandle(IntPtr handle, bool ownsHandle)
+      public static NLExtractor FromHandle(IntPtr handle, bool ownsHandle)
       {
          NLExtractor rh = new NLExtractor(handle, false);
          if (ownsHandle)

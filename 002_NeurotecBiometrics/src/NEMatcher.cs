@@ -42,7 +42,7 @@ namespace Neurotec.Biometrics
 		/// <remarks>
 		/// After calling this method, memory management of passed handle is transferred to new object.
 		/// </remarks>
-		public NEMatcher FromHandle(IntPtr handle)
+		public static NEMatcher FromHandle(IntPtr handle)
 		{
 			return FromHandle(handle, true);
 		}
@@ -53,7 +53,7 @@ namespace Neurotec.Biometrics
 		/// <param name="handle">Handle of existing object.</param>
 		/// <param name="ownsHandle">If set to <c>true</c> object owns handle.</param>
 		/// <returns>Created object.</returns>
-		public NEMatcher FromHandle(IntPtr handle, bool ownsHandle)
+		public static NEMatcher FromHandle(IntPtr handle, bool ownsHandle)
 		{
 			NEMatcher obj = new NEMatcher(handle, false);
 			if (ownsHandle) obj.ClaimHandle();

@@ -130,7 +130,7 @@ namespace Neurotec.Biometrics
 		/// <remarks>
 		/// After calling this method, memory management of passed handle is transferred to new object.
 		/// </remarks>
-		public NesMatcher FromHandle(IntPtr handle)
+		public static NesMatcher FromHandle(IntPtr handle)
 		{
 			return FromHandle(handle, true);
 		}
@@ -141,7 +141,7 @@ namespace Neurotec.Biometrics
 		/// <param name="handle">Handle of existing object.</param>
 		/// <param name="ownsHandle">If set to <c>true</c> object owns handle.</param>
 		/// <returns>Created object.</returns>
-		public NesMatcher FromHandle(IntPtr handle, bool ownsHandle)
+		public static NesMatcher FromHandle(IntPtr handle, bool ownsHandle)
 		{
 			NesMatcher obj = new NesMatcher(handle, false);
 			if (ownsHandle) obj.ClaimHandle();

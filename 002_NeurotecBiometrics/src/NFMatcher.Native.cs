@@ -20,12 +20,12 @@ namespace Neurotec.Biometrics
 			return hMatcher;
 		}
 
-		public NFMatcher FromHandle(IntPtr handle)
+		public static NFMatcher FromHandle(IntPtr handle)
 		{
 			return FromHandle(handle, true);
 		}
 
-		public NFMatcher FromHandle(IntPtr handle, bool ownsHandle)
+		public static NFMatcher FromHandle(IntPtr handle, bool ownsHandle)
 		{
 			NFMatcher matcher = new NFMatcher(handle, false);
 			if (ownsHandle) matcher.ClaimHandle();

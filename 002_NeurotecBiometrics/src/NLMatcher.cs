@@ -63,12 +63,12 @@ namespace Neurotec.Biometrics
 
 		#region Static methods
 
-		public NLMatcher FromHandle(IntPtr handle)
+		public static NLMatcher FromHandle(IntPtr handle)
 		{
 			return FromHandle(handle, true);
 		}
 
-		public NLMatcher FromHandle(IntPtr handle, bool ownsHandle)
+		public static NLMatcher FromHandle(IntPtr handle, bool ownsHandle)
 		{
 			var obj = new NLMatcher(handle, false);
 			if (ownsHandle)

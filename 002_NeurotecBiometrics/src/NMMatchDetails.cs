@@ -180,13 +180,13 @@ namespace Neurotec.Biometrics
 			}
 		}
 
-		public static NemMatchDetails Deserialize(System.IO.Stream stream)
+		public static NMMatchDetails Deserialize(System.IO.Stream stream)
 		{
 			using (NStream nStream = NStream.FromStream(stream, false))
 			{
 				IntPtr pData;
 				NResult.Check(NMMatchDetailsDeserializeFromStream(nStream.Handle, out pData));
-				return new NemMatchDetails(pData, true);
+				return new NMMatchDetails(pData, true);
 			}
 		}
 

@@ -127,14 +127,14 @@ namespace Neurotec.Biometrics
 		/// Creates object of type NMatcher from an unmanaged handle.
 		/// </summary>
 		/// <returns>New object of type NMatcher.</returns>
-		public NMatcher FromHandle(IntPtr handle) { return FromHandle(handle, true); }
+		public static NMatcher FromHandle(IntPtr handle) { return FromHandle(handle, true); }
 
 		/// <summary>
 		/// Creates object of type NMatcher from an unmanaged handle.
 		/// </summary>
 		/// <param name="ownsHandle">Should this instance own the specified data.</param>
 		/// <returns>New object of type NMatcher.</returns>
-		public NMatcher FromHandle(IntPtr handle, bool ownsHandle)
+		public static NMatcher FromHandle(IntPtr handle, bool ownsHandle)
 		{
 			NMatcher result = new NMatcher(handle, false);
 			if (ownsHandle)

@@ -37,13 +37,13 @@ namespace Neurotec.Biometrics
 		[DllImport("NMatchers")]
 		private static extern NResult NesmMatchDetailsDeserializeFromStream([In] IntPtr hStream, out IntPtr pMatchDetails);
 		
-		public static NemMatchDetails Deserialize(Stream stream)
+		public static NesmMatchDetails Deserialize(Stream stream)
 		{
 			using (NStream nStream = NStream.FromStream(stream, false))
 			{
 				IntPtr hMatchDetails;
 				NResult.Check(NesmMatchDetailsDeserializeFromStream(nStream.Handle, out hMatchDetails));
-				return new NemMatchDetails(hMatchDetails, true);
+				return new NesmMatchDetails(hMatchDetails, true);
 			}
 		}
 		#endregion

@@ -36,13 +36,13 @@ namespace Neurotec.Biometrics
 		[DllImport("NMatchers")]
 		private static extern NResult NfmMatchDetailsDeserializeFromStream([In] IntPtr hStream, out IntPtr pMatchDetails);
 		
-		public static NemMatchDetails Deserialize(System.IO.Stream stream)
+		public static NfmMatchDetails Deserialize(System.IO.Stream stream)
 		{
 			using (NStream nStream = NStream.FromStream(stream, false))
 			{
 				IntPtr hMatchDetails;
 				NResult.Check(NfmMatchDetailsDeserializeFromStream(nStream.Handle, out hMatchDetails));
-				return new NemMatchDetails(hMatchDetails, true);
+				return new NfmMatchDetails(hMatchDetails, true);
 			}
 		}
 		#endregion

@@ -100,12 +100,12 @@ namespace Neurotec.Biometrics
 
 		#region Static methods
 
-		public NfsMatcher FromHandle(IntPtr handle)
+		public static NfsMatcher FromHandle(IntPtr handle)
 		{
 			return FromHandle(handle, true);
 		}
 
-		public NfsMatcher FromHandle(IntPtr handle, bool ownsHandle)
+		public static NfsMatcher FromHandle(IntPtr handle, bool ownsHandle)
 		{
 			var obj = new NfsMatcher(handle, false);
 			if (ownsHandle)
@@ -521,13 +521,13 @@ namespace Neurotec.Biometrics
 			}
 		}
 
-		public static NemMatchDetails Deserialize(Stream stream)
+		public static NfsmMatchDetails Deserialize(Stream stream)
 		{
 			using (var hImpl = NStream.FromStream(stream, false))
 			{
 				IntPtr pMatchDetails;
 				NResult.Check(NfsmMatchDetailsDeserializeFromStream(hImpl.Handle, out pMatchDetails));
-				return new NemMatchDetails(pMatchDetails, true);
+				return new NfsmMatchDetails(pMatchDetails, true);
 			}
 		}
 		#endregion

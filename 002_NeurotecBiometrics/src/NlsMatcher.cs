@@ -98,14 +98,14 @@ namespace Neurotec.Biometrics
 		/// Creates object of type NlsMatcher from an unmanaged handle.
 		/// </summary>
 		/// <returns>New object of type NlsMatcher.</returns>
-		public NlsMatcher FromHandle(IntPtr handle) { return FromHandle(handle, true); }
+		public static NlsMatcher FromHandle(IntPtr handle) { return FromHandle(handle, true); }
 
 		/// <summary>
 		/// Creates object of type NlsMatcher from an unmanaged handle.
 		/// </summary>
 		/// <param name="ownsHandle">Should this instance own the specified data.</param>
 		/// <returns>New object of type NlsMatcher.</returns>
-		public NlsMatcher FromHandle(IntPtr handle, bool ownsHandle)
+		public static NlsMatcher FromHandle(IntPtr handle, bool ownsHandle)
 		{
 			NlsMatcher result = new NlsMatcher(handle, false);
 			if (ownsHandle)

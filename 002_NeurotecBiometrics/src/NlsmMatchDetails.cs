@@ -110,17 +110,17 @@ namespace Neurotec.Biometrics
 			[Out] out IntPtr pMatchDetails);
 
 		/// <summary>
-		/// Creates new NemMatchDetails object from serialized data in a stream.
+		/// Creates new NlsmMatchDetails object from serialized data in a stream.
 		/// </summary>
 		/// <param name="stream">Stream that contains serialized data.</param>
 		/// <exception cref="ArgumentNullException">stream is null.</exception>
-		public static NemMatchDetails Deserialize(Stream stream)
+		public static NlsmMatchDetails Deserialize(Stream stream)
 		{
 			using (NStream nStream = NStream.FromStream(stream, false))
 			{
 				IntPtr pMatchDetails;
 				NResult.Check(NlsmMatchDetailsDeserializeFromStream(nStream.Handle, out pMatchDetails));
-				return new NemMatchDetails(pMatchDetails, true);
+				return new NlsmMatchDetails(pMatchDetails, true);
 			}
 		}
 
