@@ -174,22 +174,22 @@ namespace Neurotec.Biometrics
 			GCHandle[] bufs = new GCHandle[recordCount];
 			IntPtr[] ptrs = new IntPtr[recordCount];
 			int[] sizes = new int[recordCount];
-			for (int i = 0; i != recordCount; i++)
-			{
-				if (records[i] == null) throw new ArgumentException();
-				bufs[i] = GCHandle.Alloc(records[i], GCHandleType.Pinned);
-				ptrs[i] = bufs[i].AddrOfPinnedObject();
-				sizes[i] = records[i].Length;
-			}
 			try 
 			{
+				for (int i = 0; i != recordCount; i++)
+				{
+					if (records[i] == null) throw new ArgumentException();
+					bufs[i] = GCHandle.Alloc(records[i], GCHandleType.Pinned);
+					ptrs[i] = bufs[i].AddrOfPinnedObject();
+					sizes[i] = records[i].Length;
+				}
 				return Pack(ptrs, sizes);
 			}
 			finally
 			{
 				for (int i = 0; i != recordCount; i++)
 				{
-					bufs[i].Free();
+					if (bufs[i].IsAllocated) bufs[i].Free();
 				}
 			}
 		}
@@ -228,14 +228,16 @@ namespace Neurotec.Biometrics
 		public static int Unpack(byte[] buffer, out byte majorVersion, out byte minorVersion, out uint size, out byte headerSize, out IntPtr[] pRecords, out int[] recordSizes)
 		{
 			if (buffer == null) throw new ArgumentNullException("buffer");
+			// The buffer stays pinned: the returned pointers point into it.
 			GCHandle buf = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 			try
 			{
 				return Unpack(buf.AddrOfPinnedObject(), buffer.Length, out majorVersion, out minorVersion, out size, out headerSize, out pRecords, out recordSizes);
 			}
-			finally
+			catch
 			{
 				buf.Free();
+				throw;
 			}
 		}
 

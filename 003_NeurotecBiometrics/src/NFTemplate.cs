@@ -216,25 +216,25 @@ namespace Neurotec.Biometrics
 			GCHandle[] recordHandles = new GCHandle[count];
 			IntPtr[] pRecords = new IntPtr[count];
 			int[] recordSizes = new int[count];
-			for (int i = 0; i != count; i++)
-			{
-				if (records[i] == null)
-				{
-					throw new ArgumentException();
-				}
-				recordHandles[i] = GCHandle.Alloc(records[i], GCHandleType.Pinned);
-				pRecords[i] = recordHandles[i].AddrOfPinnedObject();
-				recordSizes[i] = records[i].Length;
-			}
 			try
 			{
+				for (int i = 0; i != count; i++)
+				{
+					if (records[i] == null)
+					{
+						throw new ArgumentException();
+					}
+					recordHandles[i] = GCHandle.Alloc(records[i], GCHandleType.Pinned);
+					pRecords[i] = recordHandles[i].AddrOfPinnedObject();
+					recordSizes[i] = records[i].Length;
+				}
 				return Pack(isPalm, pRecords, recordSizes);
 			}
 			finally
 			{
 				for (int i = 0; i != count; i++)
 				{
-					recordHandles[i].Free();
+					if (recordHandles[i].IsAllocated) recordHandles[i].Free();
 				}
 			}
 		}
@@ -275,14 +275,16 @@ namespace Neurotec.Biometrics
 			{
 				throw new ArgumentNullException("buffer");
 			}
+			// The buffer stays pinned: the returned pointers point into it.
 			GCHandle bufferHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 			try
 			{
 				return Unpack(bufferHandle.AddrOfPinnedObject(), buffer.Length, out isPalm, out majorVersion, out minorVersion, out size, out headerSize, out pRecords, out recordSizes);
 			}
-			finally
+			catch
 			{
 				bufferHandle.Free();
+				throw;
 			}
 		}
 

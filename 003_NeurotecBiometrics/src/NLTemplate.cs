@@ -227,21 +227,20 @@ namespace Neurotec.Biometrics
 			GCHandle[] recordsHandle = new GCHandle[count];
 			IntPtr[] pRecords = new IntPtr[count];
 			int[] recordSizes = new int[count];
-			for (int i = 0; i != count; i++)
-			{
-				if (records[i] == null) throw new ArgumentException();
-				recordsHandle[i] = GCHandle.Alloc(records[i], GCHandleType.Pinned);
-				pRecords[i] = recordsHandle[i].AddrOfPinnedObject();
-				recordSizes[i] = records[i].Length;
-			}
-
 			try
 			{
+				for (int i = 0; i != count; i++)
+				{
+					if (records[i] == null) throw new ArgumentException();
+					recordsHandle[i] = GCHandle.Alloc(records[i], GCHandleType.Pinned);
+					pRecords[i] = recordsHandle[i].AddrOfPinnedObject();
+					recordSizes[i] = records[i].Length;
+				}
 				return Pack(pRecords, recordSizes);
 			}
 			finally
 			{
-				for (int i = 0; i != count; i++) recordsHandle[i].Free();
+				for (int i = 0; i != count; i++) if (recordsHandle[i].IsAllocated) recordsHandle[i].Free();
 			}
 		}
 
@@ -279,14 +278,16 @@ namespace Neurotec.Biometrics
 		public static int Unpack(byte[] buffer, out byte majorVersion, out byte minorVersion, out uint size, out byte headerSize, out IntPtr[] pRecords, out int[] recordSizes)
 		{
 			if (buffer == null) throw new ArgumentNullException("buffer");
+			// The buffer stays pinned: the returned pointers point into it.
 			GCHandle bufferHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 			try
 			{
 				return Unpack(bufferHandle.AddrOfPinnedObject(), buffer.Length, out majorVersion, out minorVersion, out size, out headerSize, out pRecords, out recordSizes);
 			}
-			finally
+			catch
 			{
 				bufferHandle.Free();
+				throw;
 			}
 		}
 

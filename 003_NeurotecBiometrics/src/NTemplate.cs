@@ -412,14 +412,16 @@ namespace Neurotec.Biometrics
 			{
 				throw new ArgumentNullException("buffer");
 			}
+			// The buffer stays pinned: the returned pointers point into it.
 			GCHandle hBuffer = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 			try
 			{
 				Unpack(hBuffer.AddrOfPinnedObject(), buffer.Length, out majorVersion, out minorVersion, out size, out headerSize, out pFingersTemplate, out fingersTemplateSize, out pFacesTemplate, out facesTemplateSize, out pIrisesTemplate, out irisesTemplateSize,out pPalmsTemplate, out palmsTemplateSize);
 			}
-			finally
+			catch
 			{
 				hBuffer.Free();
+				throw;
 			}
 		}
 
