@@ -110,43 +110,36 @@ namespace Neurotec.DeviceManager
 
 		private static void OnIsCapturingChanged(IntPtr hScanner, IntPtr pParam)
 		{
-			lock (FPScannerMan.fpScannerMans)
+			EventArgs ea = EventArgs.Empty;
+			foreach (FPScanner scanner in FPScannerMan.GetScanners(hScanner))
 			{
-				EventArgs ea = EventArgs.Empty;
-				foreach (FPScannerMan fpScannerMan in FPScannerMan.fpScannerMans)
-				{
-					FPScanner scanner = fpScannerMan.Scanners[hScanner];
-					scanner.OnIsCapturingChanged(ea);
-				}
+				if (scanner.synInvoke == null || !scanner.synInvoke.InvokeRequired) scanner.OnIsCapturingChanged(ea);
+				else scanner.synInvoke.BeginInvoke(scanner.isCapturingChangedDelegate, new object[] { ea });
 			}
 		}
 
 		private static void OnFingerPlaced(IntPtr hScanner, IntPtr pParam)
 		{
-			lock (FPScannerMan.fpScannerMans)
+			EventArgs ea = EventArgs.Empty;
+			foreach (FPScanner scanner in FPScannerMan.GetScanners(hScanner))
 			{
-				EventArgs ea = EventArgs.Empty;
-				foreach (FPScannerMan fpScannerMan in FPScannerMan.fpScannerMans)
+				if (scanner.synInvoke == null || !scanner.synInvoke.InvokeRequired)
 				{
-					FPScanner scanner = fpScannerMan.Scanners[hScanner];
-					if (scanner.synInvoke == null || !scanner.synInvoke.InvokeRequired)
+					scanner.OnFingerPlaced(ea);
+				}
+				else
+				{
+					if (!scanner.isStopping)
 					{
-						scanner.OnFingerPlaced(ea);
-					}
-					else
-					{
-						if (!scanner.isStopping)
+						if (Monitor.TryEnter(scanner.synInvokeLock))
 						{
-							if (Monitor.TryEnter(scanner.synInvokeLock))
+							try
 							{
-								try
-								{
-									scanner.synInvoke.Invoke(scanner.fingerPlacedDelegate, new object[] { ea });
-								}
-								finally
-								{
-									Monitor.Exit(scanner.synInvokeLock);
-								}
+								scanner.synInvoke.Invoke(scanner.fingerPlacedDelegate, new object[] { ea });
+							}
+							finally
+							{
+								Monitor.Exit(scanner.synInvokeLock);
 							}
 						}
 					}
@@ -156,15 +149,44 @@ namespace Neurotec.DeviceManager
 
 		private static void OnFingerRemoved(IntPtr hScanner, IntPtr pParam)
 		{
-			lock (FPScannerMan.fpScannerMans)
+			EventArgs ea = EventArgs.Empty;
+			foreach (FPScanner scanner in FPScannerMan.GetScanners(hScanner))
 			{
-				EventArgs ea = EventArgs.Empty;
-				foreach (FPScannerMan fpScannerMan in FPScannerMan.fpScannerMans)
+				if (scanner.synInvoke == null || !scanner.synInvoke.InvokeRequired)
 				{
-					FPScanner scanner = fpScannerMan.Scanners[hScanner];
+					scanner.OnFingerRemoved(ea);
+				}
+				else
+				{
+					if (!scanner.isStopping)
+					{
+						if (Monitor.TryEnter(scanner.synInvokeLock))
+						{
+							try
+							{
+								scanner.synInvoke.Invoke(scanner.fingerRemovedDelegate, new object[] { ea });
+							}
+							finally
+							{
+								Monitor.Exit(scanner.synInvokeLock);
+							}
+						}
+					}
+				}
+			}
+		}
+
+		private static void OnImageScanned(IntPtr hScanner, IntPtr hImage, IntPtr pParam)
+		{
+			NGrayscaleImage image = (NGrayscaleImage)NImage.FromHandle(hImage, false);
+			try
+			{
+				FPScannerImageScannedEventArgs ea = new FPScannerImageScannedEventArgs(image);
+				foreach (FPScanner scanner in FPScannerMan.GetScanners(hScanner))
+				{
 					if (scanner.synInvoke == null || !scanner.synInvoke.InvokeRequired)
 					{
-						scanner.OnFingerRemoved(ea);
+						scanner.OnImageScanned(ea);
 					}
 					else
 					{
@@ -174,7 +196,7 @@ namespace Neurotec.DeviceManager
 							{
 								try
 								{
-									scanner.synInvoke.Invoke(scanner.fingerRemovedDelegate, new object[] { ea });
+									scanner.synInvoke.Invoke(scanner.imageScannedDelegate, new object[] { ea });
 								}
 								finally
 								{
@@ -185,48 +207,11 @@ namespace Neurotec.DeviceManager
 					}
 				}
 			}
-		}
-
-		private static void OnImageScanned(IntPtr hScanner, IntPtr hImage, IntPtr pParam)
-		{
-			lock (FPScannerMan.fpScannerMans)
+			finally
 			{
-				NGrayscaleImage image = (NGrayscaleImage)NImage.FromHandle(hImage, false);
-				try
+				if (image != null)
 				{
-					FPScannerImageScannedEventArgs ea = new FPScannerImageScannedEventArgs(image);
-					foreach (FPScannerMan fpScannerMan in FPScannerMan.fpScannerMans)
-					{
-						FPScanner scanner = fpScannerMan.Scanners[hScanner];
-						if (scanner.synInvoke == null || !scanner.synInvoke.InvokeRequired)
-						{
-							scanner.OnImageScanned(ea);
-						}
-						else
-						{
-							if (!scanner.isStopping)
-							{
-								if (Monitor.TryEnter(scanner.synInvokeLock))
-								{
-									try
-									{
-										scanner.synInvoke.Invoke(scanner.imageScannedDelegate, new object[] { ea });
-									}
-									finally
-									{
-										Monitor.Exit(scanner.synInvokeLock);
-									}
-								}
-							}
-						}
-					}
-				}
-				finally
-				{
-					if (image != null)
-					{
-						image.Dispose();
-					}
+					image.Dispose();
 				}
 			}
 		}
@@ -437,10 +422,10 @@ namespace Neurotec.DeviceManager
 				{
 					NResult.Check(FPScannerStopCapturing(Handle));
 					GC.KeepAlive(this);
-					isStopping = false;
 				}
 				finally
 				{
+					isStopping = false;
 					Monitor.Exit(synInvokeLock);
 				}
 			}

@@ -38,68 +38,85 @@ namespace Neurotec.DeviceManager
 
 		internal static List<FPScannerMan> fpScannerMans = new List<FPScannerMan>();
 
-		private static void OnScannerAdded(IntPtr hScanner, IntPtr pParam)
+		// The event handlers run outside the lock: a handler invoked on a UI thread that waits for the lock would deadlock.
+		internal static FPScanner[] GetScanners(IntPtr hScanner)
 		{
 			lock (fpScannerMans)
 			{
-				int count = fpScannerMans.Count;
-				FPScanner[] scanners = new FPScanner[count];
-				for (int i = 0; i != count; i++)
-				{
-					scanners[i] = fpScannerMans[i].Scanners.OnAdded(hScanner);
-				}
-				for (int i = 0; i != count; i++)
-				{
-					FPScannerMan fpScannerMan = fpScannerMans[i];
-					FPScannerManScannerEventArgs scannerEventArgs = new FPScannerManScannerEventArgs(scanners[i]);
+				return fpScannerMans.ConvertAll(fpScannerMan => fpScannerMan.Scanners[hScanner]).ToArray();
+			}
+		}
 
-					if ((fpScannerMan.synInvoke == null) || (!fpScannerMan.synInvoke.InvokeRequired))
-					{
-						fpScannerMan.OnScannerAdded(scannerEventArgs);
-					}
-					else
-					{
-						fpScannerMan.synInvoke.Invoke(fpScannerMan.scannerAddedDelegate, new object[] { scannerEventArgs });
-					}
+		private static void OnScannerAdded(IntPtr hScanner, IntPtr pParam)
+		{
+			int count;
+			FPScannerMan[] managers;
+			FPScanner[] scanners;
+			lock (fpScannerMans)
+			{
+				count = fpScannerMans.Count;
+				managers = fpScannerMans.ToArray();
+				scanners = new FPScanner[count];
+				for (int i = 0; i != count; i++)
+				{
+					scanners[i] = managers[i].Scanners.OnAdded(hScanner);
+				}
+			}
+			for (int i = 0; i != count; i++)
+			{
+				FPScannerMan fpScannerMan = managers[i];
+				FPScannerManScannerEventArgs scannerEventArgs = new FPScannerManScannerEventArgs(scanners[i]);
+
+				if ((fpScannerMan.synInvoke == null) || (!fpScannerMan.synInvoke.InvokeRequired))
+				{
+					fpScannerMan.OnScannerAdded(scannerEventArgs);
+				}
+				else
+				{
+					fpScannerMan.synInvoke.Invoke(fpScannerMan.scannerAddedDelegate, new object[] { scannerEventArgs });
 				}
 			}
 		}
 
 		private static void OnScannerRemoved(IntPtr hScanner, IntPtr pParam)
 		{
+			int count;
+			FPScannerMan[] managers;
+			FPScanner[] scanners;
 			lock (fpScannerMans)
 			{
-				int count = fpScannerMans.Count;
-				FPScanner[] scanners = new FPScanner[count];
+				count = fpScannerMans.Count;
+				managers = fpScannerMans.ToArray();
+				scanners = new FPScanner[count];
 				for (int i = 0; i != count; i++)
 				{
-					scanners[i] = fpScannerMans[i].Scanners.OnRemoved(hScanner);
+					scanners[i] = managers[i].Scanners.OnRemoved(hScanner);
 				}
-				try
+			}
+			try
+			{
+				for (int i = 0; i != count; i++)
 				{
-					for (int i = 0; i != count; i++)
-					{
-						FPScannerMan fpScannerMan = fpScannerMans[i];
-						FPScannerManScannerEventArgs scannerEventArgs = new FPScannerManScannerEventArgs(scanners[i]);
+					FPScannerMan fpScannerMan = managers[i];
+					FPScannerManScannerEventArgs scannerEventArgs = new FPScannerManScannerEventArgs(scanners[i]);
 
-						if ((fpScannerMan.synInvoke == null) || (!fpScannerMan.synInvoke.InvokeRequired))
-						{
-							fpScannerMan.OnScannerRemoved(scannerEventArgs);
-						}
-						else
-						{
-							fpScannerMan.synInvoke.Invoke(fpScannerMan.scannerRemovedDelegate, new object[] { scannerEventArgs });
-						}
+					if ((fpScannerMan.synInvoke == null) || (!fpScannerMan.synInvoke.InvokeRequired))
+					{
+						fpScannerMan.OnScannerRemoved(scannerEventArgs);
+					}
+					else
+					{
+						fpScannerMan.synInvoke.Invoke(fpScannerMan.scannerRemovedDelegate, new object[] { scannerEventArgs });
 					}
 				}
-				finally
+			}
+			finally
+			{
+				for (int i = 0; i != count; i++)
 				{
-					for (int i = 0; i != count; i++)
+					if (scanners[i] != null)
 					{
-						if (scanners[i] != null)
-						{
-							fpScannerMans[i].ReleaseObject(scanners[i]);
-						}
+						managers[i].ReleaseObject(scanners[i]);
 					}
 				}
 			}

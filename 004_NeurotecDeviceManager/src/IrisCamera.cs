@@ -69,53 +69,55 @@ namespace Neurotec.DeviceManager
 
 		private static void OnIrisesAcquired(IntPtr hCamera, IntPtr hLeftIris, IntPtr hRightIris, IntPtr pParam)
 		{
+			IrisCamera[] irisCameras;
+			// The event handlers run outside the lock: a handler invoked on a UI thread that waits for the lock would deadlock.
 			lock (IrisCameraMan.irisCameraMans)
 			{
-				NGrayscaleImage leftIris = hLeftIris == IntPtr.Zero ? null : (NGrayscaleImage)NImage.FromHandle(hLeftIris, false);
+				irisCameras = IrisCameraMan.irisCameraMans.ConvertAll(irisCameraMan => irisCameraMan.Cameras[hCamera]).ToArray();
+			}
+			NGrayscaleImage leftIris = hLeftIris == IntPtr.Zero ? null : (NGrayscaleImage)NImage.FromHandle(hLeftIris, false);
+			try
+			{
+				NGrayscaleImage rightIris = hRightIris == IntPtr.Zero ? null : (NGrayscaleImage)NImage.FromHandle(hRightIris, false);
 				try
 				{
-					NGrayscaleImage rightIris = hRightIris == IntPtr.Zero ? null : (NGrayscaleImage)NImage.FromHandle(hRightIris, false);
-					try
-					{
-						IrisCameraIrisesAcquiredEventArgs ea = new IrisCameraIrisesAcquiredEventArgs(leftIris, rightIris);
+					IrisCameraIrisesAcquiredEventArgs ea = new IrisCameraIrisesAcquiredEventArgs(leftIris, rightIris);
 
-						foreach (IrisCameraMan irisCameraMan in IrisCameraMan.irisCameraMans)
+					foreach (IrisCamera irisCamera in irisCameras)
+					{
+						if (irisCamera.synInvoke == null || !irisCamera.synInvoke.InvokeRequired)
 						{
-							IrisCamera irisCamera = irisCameraMan.Cameras[hCamera];
-							if (irisCamera.synInvoke == null || !irisCamera.synInvoke.InvokeRequired)
+							irisCamera.OnIrisesAcquired(ea);
+						}
+						else if (!irisCamera.isStopping)
+						{
+							if (Monitor.TryEnter(irisCamera.synInvokeLock))
 							{
-								irisCamera.OnIrisesAcquired(ea);
-							}
-							else if (!irisCamera.isStopping)
-							{
-								if (Monitor.TryEnter(irisCamera.synInvokeLock))
+								try
 								{
-									try
-									{
-										irisCamera.synInvoke.Invoke(irisCamera.irisesAcquiredDelegate, new object[] { ea });
-									}
-									finally
-									{
-										Monitor.Exit(irisCamera.synInvokeLock);
-									}
+									irisCamera.synInvoke.Invoke(irisCamera.irisesAcquiredDelegate, new object[] { ea });
+								}
+								finally
+								{
+									Monitor.Exit(irisCamera.synInvokeLock);
 								}
 							}
-						}
-					}
-					finally
-					{
-						if (rightIris != null)
-						{
-							rightIris.Dispose();
 						}
 					}
 				}
 				finally
 				{
-					if (leftIris != null)
+					if (rightIris != null)
 					{
-						leftIris.Dispose();
+						rightIris.Dispose();
 					}
+				}
+			}
+			finally
+			{
+				if (leftIris != null)
+				{
+					leftIris.Dispose();
 				}
 			}
 		}
@@ -183,11 +185,11 @@ namespace Neurotec.DeviceManager
 				{
 					NResult.Check(IrisCameraStopCapturing(Handle));
 					GC.KeepAlive(this);
-					isStopping = false;
 					return true;
 				}
 				finally
 				{
+					isStopping = false;
 					Monitor.Exit(synInvokeLock);
 				}
 			}

@@ -6,6 +6,7 @@ using System.Threading;
 using Neurotec.Biometrics;
 using Neurotec.DeviceManager;
 using Neurotec.Images;
+using System.Windows.Forms;
 using Xunit;
 
 namespace PelriDor.Tests
@@ -119,6 +120,49 @@ namespace PelriDor.Tests
             Assert.Equal(0, same[0]);
             Assert.Equal(0, same[2]);
             Assert.Equal(new[] { 0, 0, 0 }, Identify(images[4]));
+        }
+
+        // MainForm hands itself to FPScannerMan: the events run on its thread, and closing it (UpdateForced, exit)
+        // disposes the manager on that thread while a scan may be waiting for it.
+        [Fact]
+        public void ScannerEventsRunOnTheFormsThread_AndItCanDisposeTheManagerWhileAScanWaitsForIt()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "fingers-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("STANDIN_FINGER_DIR", dir);
+            Control form = null;
+            var ready = new ManualResetEvent(false);
+            var ui = new Thread(() => { form = new Control(); form.CreateControl(); ready.Set(); Application.Run(); }) { IsBackground = true };
+            ui.Start();
+            ready.WaitOne();
+            var capturingOn = new List<Thread>();
+            var placedOn = new List<Thread>();
+            var disposed = new ManualResetEvent(false);
+            FPScannerMan scannerMan = new FPScannerMan(form);
+            FPScanner scanner = scannerMan.Scanners[0];
+            scanner.IsCapturingChanged += (s, e) => capturingOn.Add(Thread.CurrentThread);
+            scanner.FingerPlaced += (s, e) => placedOn.Add(Thread.CurrentThread);
+            scanner.StartCapturing();
+            Shell.Until(() => capturingOn.Count == 1);
+            Assert.Same(ui, capturingOn[0]);
+
+            var go = new ManualResetEvent(false);
+            form.BeginInvoke(new Action(() => { go.WaitOne(); scannerMan.Dispose(); disposed.Set(); }));
+            File.WriteAllBytes(Path.Combine(dir, "00.tmp"), Pgm(Finger(1, 0)));
+            File.Move(Path.Combine(dir, "00.tmp"), Path.Combine(dir, "00.pgm"));
+            Thread.Sleep(1000); // the scan now waits for the form's thread
+            go.Set();
+            try
+            {
+                Assert.True(disposed.WaitOne(10000), "the manager's Dispose waited for the scan that waits for it");
+                Shell.Until(() => placedOn.Count == 1);
+                Assert.Same(ui, placedOn[0]);
+            }
+            finally
+            {
+                form.BeginInvoke(new Action(Application.ExitThread));
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
