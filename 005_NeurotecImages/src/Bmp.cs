@@ -345,6 +345,7 @@ namespace Neurotec.Images
 					catch
 					{
 						image.Dispose();
+						handle = IntPtr.Zero; // freed with the image
 						throw;
 					}
 				}

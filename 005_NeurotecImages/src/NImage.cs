@@ -705,7 +705,7 @@ namespace Neurotec.Images
 
 		public static NImage FromFile(string fileName, NImageFormat imageFormat)
 		{
-			NImageFormat format = NImageFormat.Select(fileName, FileAccess.Read);
+			NImageFormat format = imageFormat ?? NImageFormat.Select(fileName, FileAccess.Read);
 			if (format != null && (format is NDotNetImageFormat))
 			{
 				return format.LoadImage(fileName);
@@ -767,7 +767,7 @@ namespace Neurotec.Images
 		/// <seealso cref="NImageFormat"/>
 		public void Save(string fileName, NImageFormat imageFormat)
 		{
-			var format = NImageFormat.Select(fileName, FileAccess.Write);
+			var format = imageFormat ?? NImageFormat.Select(fileName, FileAccess.Write);
 			if (format != null && (format is NDotNetSaveImageFormat || format is NDotNetImageFormat))
 			{
 				format.SaveImage(this, fileName);

@@ -282,7 +282,7 @@ namespace Neurotec.Images
 		/// <seealso cref="Format"/>
 		public static NImageFile FromFile(string fileName, NImageFormat imageFormat)
 		{
-			NImageFormat format = NImageFormat.Select(fileName, FileAccess.Read);
+			NImageFormat format = imageFormat ?? NImageFormat.Select(fileName, FileAccess.Read);
 			if (format != null && format is NDotNetImageFormat)
 			{
 				return format.OpenFile(fileName);
