@@ -230,6 +230,7 @@ namespace LorsaVex.Shell
             {
                 foreach (Image page in WIAScanner.Scan())
                 {
+                    using (page)
                     using (MemoryStream stream = new MemoryStream())
                     {
                         page.Save(stream, ImageFormat.Jpeg);

@@ -356,8 +356,8 @@ namespace LorsaVex.Shell
                             dynObject["screen1height"] = Screen.PrimaryScreen.Bounds.Height;
                             if(Screen.AllScreens.Count() > 1)
                             {
-                                dynObject["screen2width"] = Screen.AllScreens[1].Bounds.Width;
-                                dynObject["screen2height"] = Screen.AllScreens[1].Bounds.Height;
+                                dynObject["screen2width"] = Screen.AllScreens.First(x => !x.Primary).Bounds.Width;
+                                dynObject["screen2height"] = Screen.AllScreens.First(x => !x.Primary).Bounds.Height;
                             }
                             else
                             {
@@ -566,7 +566,7 @@ namespace LorsaVex.Shell
                                 var chromeProcesses = Process.GetProcessesByName(startedBrowser);
                                 foreach (var chromeProcess in chromeProcesses)
                                 {
-                                    if (chromeProcess.MainWindowHandle == IntPtr.Zero)
+                                    if (chromeProcess.MainWindowHandle == IntPtr.Zero || (chrome != null && chromeProcess.Id == chrome.Id))
                                     {
                                         continue;
                                     }
@@ -617,7 +617,7 @@ namespace LorsaVex.Shell
                             else if (message.StartsWith("ShowSettingsReaders", StringComparison.Ordinal))
                             {
                                 var OnlyCom = true;
-                                if (message.Length > 18) OnlyCom = message.Substring(19) == "1";
+                                if (message.Length > 19) OnlyCom = message.Substring(19) == "1";
                                 showSettingsReader(OnlyCom);
                             }
                             else if (message.StartsWith("ShowSettingsMagneetkaartprinter", StringComparison.Ordinal))
@@ -631,11 +631,12 @@ namespace LorsaVex.Shell
 
                                 if (this.InvokeRequired)
                                 {
-                                    this.Invoke(new Action(() => { frm.ShowDialog(); }));
+                                    this.Invoke(new Action(() => { frm.ShowDialog(); frm.Dispose(); }));
                                 }
                                 else
                                 {
                                     frm.ShowDialog();
+                                    frm.Dispose();
                                 }
 
                             }
@@ -893,7 +894,7 @@ namespace LorsaVex.Shell
                             {
                                 var layout = "";
                                 var tempPinAmount = message.Substring(17);
-                                if (tempPinAmount.Substring(0, 6) == "layout")
+                                if (tempPinAmount.StartsWith("layout", StringComparison.Ordinal))
                                 {
                                     var pin = tempPinAmount.IndexOf('|');
                                     layout = tempPinAmount.Substring(6, pin - 6);

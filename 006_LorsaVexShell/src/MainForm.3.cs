@@ -129,6 +129,7 @@ namespace LorsaVex.Shell
                 {
                     SendMessageToVO("NewPhoto|" + message + "|" + form.Base64EncodedImage);
                 }
+                form.Dispose();
 
                 if (foundopen)
                     StartQReader();

@@ -110,7 +110,7 @@ namespace LorsaVex.Shell
                     File.Delete(Application.StartupPath + "\\LorsaVexMetHardware.zip");
                 }
 
-                if (neededVersion.CompareTo(currentVersion) > 0)
+                if (new Version(neededVersion.Trim()).CompareTo(new Version(currentVersion)) > 0)
                 {
                     using (WebClient wc = new WebClient())
                     {
@@ -145,11 +145,12 @@ namespace LorsaVex.Shell
                         currentFileName = Application.StartupPath + "\\PelriDor." + Application.ProductVersion + ".exe";
                         using (ZipFile zfile = new ZipFile(Application.StartupPath + "\\LorsaVexMetHardware.zip"))
                         {
-                            foreach (var fe in zfile.EntryFileNames)
+                            foreach (var entry in zfile.EntryFileNames)
                             {
+                                string fe = Path.Combine(Application.StartupPath, entry);
                                 if (File.Exists(fe))
                                 {
-                                    int n = fe.LastIndexOf('/');
+                                    int n = fe.LastIndexOfAny(new[] { '/', '\\' });
                                     string addfile = "";
                                     if (n >= 0)
                                         addfile = fe.Substring(0, n + 1) + "remove_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + fe.Substring(n + 1);
@@ -330,6 +331,7 @@ namespace LorsaVex.Shell
                 verticalStep += verticalMove;
 
                 dc.DrawLine(blackPen, 0, verticalStep, 280, verticalStep);
+                drawBrush.Dispose(); drawFont.Dispose(); blackPen.Dispose(); strFormat.Dispose();
             }
             catch (Exception ex)
             {
@@ -433,7 +435,7 @@ namespace LorsaVex.Shell
 
                 foreach (CashRegisterTicketArticleClass article in data.CashRegisterTicketClass.Articles)
                 {
-
+                    drawFont.Dispose();
                     drawFont = new Font(fontName, fontSize, FontStyle.Regular);
                     SizeF measure = dc.MeasureString(article.Description, drawFont, 100);
                     dc.DrawString(article.ArticleCount.ToString(), drawFont, drawBrush, left, verticalStep);
@@ -499,6 +501,7 @@ namespace LorsaVex.Shell
                 verticalStep += verticalMove;
 
                 dc.DrawLine(blackPen, 0, verticalStep, 280, verticalStep);
+                drawBrush.Dispose(); drawFont.Dispose(); blackPen.Dispose(); strFormat.Dispose();
             }
             catch (Exception ex)
             {
@@ -577,6 +580,7 @@ namespace LorsaVex.Shell
                 for (int i = 0; i < data.printLines.Count; i++)
                 {
                     var q = data.printLines[i];
+                    drawFont.Dispose();
                     if (q.StartsWith("<b>"))
                     {
                         q = q.Substring(3);
@@ -601,7 +605,7 @@ namespace LorsaVex.Shell
                     }
                     verticalStep += verticalMove;
                 }
-
+                drawBrush.Dispose(); drawFont.Dispose(); blackPen.Dispose(); strFormat.Dispose();
             }
             catch (Exception ex)
             {

@@ -47,9 +47,9 @@ namespace LorsaVex.Shell
                 graphics.ScaleTransform(ratio, ratio);
 
                 if (!string.IsNullOrEmpty(MKbackground))
+                using (Image background = Image.FromFile(MKbackground))
+                using (Bitmap convertedbackground = ConvertTo16bpp(background))
                 {
-                    Image background = Image.FromFile(MKbackground);
-                    Bitmap convertedbackground = ConvertTo16bpp(background);
                     if (background.Width <= MKwidth && background.Height <= MKheight)
                     {
                         //Center total picture
@@ -166,6 +166,8 @@ namespace LorsaVex.Shell
                     }
 
                     graphics.DrawImage(img, MKleft + MKfotoX, MKtop + MKfotoY, imgWidth2, imgHeight2);
+                    img.Dispose();
+                    stream.Dispose();
                 }
 
 
@@ -177,12 +179,12 @@ namespace LorsaVex.Shell
                         writer.Format = BarcodeFormat.CODE_39;
                         writer.Options.PureBarcode = true;
 
-                        Bitmap bm = writer.Write(pc.MemberBarcode);
-
+                        using (Bitmap bm = writer.Write(pc.MemberBarcode))
                         graphics.DrawImage(bm, MKleft + MKbarcodeX, MKtop + MKbarcodeY, MKbarcodeW, MKbarcodeH);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        handleException(ex, "printMagneetkaart barcode");
                     }
                 }
 
@@ -192,14 +194,16 @@ namespace LorsaVex.Shell
                     {
                         var writer2 = new BarcodeWriter();
                         writer2.Format = BarcodeFormat.QR_CODE;
-                        Bitmap bm = writer2.Write(pc.MemberQRcode);
-
+                        using (Bitmap bm = writer2.Write(pc.MemberQRcode))
                         graphics.DrawImage(bm, MKleft + MKqrX, MKtop + MKqrY, MKqrW, MKqrH);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        handleException(ex, "printMagneetkaart QR");
                     }
                 }
+                kleur.Dispose();
+                mijnFont.Dispose();
             }
             catch (Exception exc)
             {

@@ -72,7 +72,7 @@ namespace LorsaVex.Shell
                 {
                     readBuffer += ontvangst[GoodString];
                 }
-                if (DateTime.Now.Ticks - iTijdLaatste > 5000000)
+                if (readBuffer != "" && DateTime.Now.Ticks - iTijdLaatste > 5000000)
                 {
                     portInfo rp = ReaderPermissionsNew[sp.PortName];
                     if (registercard && rp.Toekennen)

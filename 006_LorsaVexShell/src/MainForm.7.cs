@@ -90,11 +90,13 @@ namespace LorsaVex.Shell
                     Invoke(new Action(() =>
                     {
                         settingsForm.ShowDialog();
+                        settingsForm.Dispose();
                     }));
                 }
                 else
                 {
                     settingsForm.ShowDialog();
+                    settingsForm.Dispose();
                 }
             }
             catch (Exception ex)
@@ -119,11 +121,13 @@ namespace LorsaVex.Shell
                     Invoke(new Action(() =>
                     {
                         settingsForm.ShowDialog();
+                        settingsForm.Dispose();
                     }));
                 }
                 else
                 {
                     settingsForm.ShowDialog();
+                    settingsForm.Dispose();
                 }
             }
             catch (Exception ex)
@@ -148,11 +152,13 @@ namespace LorsaVex.Shell
                     Invoke(new Action(() =>
                     {
                         settingsForm.ShowDialog();
+                        settingsForm.Dispose();
                     }));
                 }
                 else
                 {
                     settingsForm.ShowDialog();
+                    settingsForm.Dispose();
                 }
             }
             catch (Exception ex)
@@ -177,11 +183,13 @@ namespace LorsaVex.Shell
                     Invoke(new Action(() =>
                     {
                         settingsForm.ShowDialog();
+                        settingsForm.Dispose();
                     }));
                 }
                 else
                 {
                     settingsForm.ShowDialog();
+                    settingsForm.Dispose();
                 }
             }
             catch (Exception ex)
@@ -206,11 +214,13 @@ namespace LorsaVex.Shell
                     Invoke(new Action(() =>
                     {
                         settingsForm.ShowDialog();
+                        settingsForm.Dispose();
                     }));
                 }
                 else
                 {
                     settingsForm.ShowDialog();
+                    settingsForm.Dispose();
                 }
             }
             catch (Exception ex)
@@ -298,9 +308,14 @@ namespace LorsaVex.Shell
                                     _tourniquet.Write(sendChars, 0, 3);
                                 }
 
-                                timerTourniquet.Interval = signalLength * 1000;
+                                timerTourniquet.Interval = Math.Max(signalLength, 1) * 1000;
                                 timerTourniquet.Start();
                             }
+                        }
+                        else
+                        {
+                            openQueue.Remove(tourniquet);
+                            TourniquetOpen();
                         }
                         requestTourniquetOpen = false;
                         if (checkOpen)
@@ -320,6 +335,8 @@ namespace LorsaVex.Shell
                         else
                         {
                             SendMessageToVO("voMessage:" + JsonConvert.SerializeObject(new voMessage("U heeft een tourniquet ingesteld op " + tourniquet.Element("Comport").Value + ", maar deze is niet aanwezig", "info")));
+                            openQueue.Remove(tourniquet);
+                            TourniquetOpen();
                         }
                     }
                 }
@@ -402,7 +419,7 @@ namespace LorsaVex.Shell
                         {
                             //ER is geen tourniquet aangesloten
                             SendMessageToVO("voMessage:" + JsonConvert.SerializeObject(new voMessage("U heeft een tourniquet ingesteld op " + ComPort + ", maar deze is niet aanwezig", "info")));
-                            Close();
+                            _tourniquet.Close();
                         }
                     }
                 }

@@ -37,7 +37,9 @@ namespace LorsaVex.Shell
                 NfeExtractionStatus status;
                 try
                 {
-                    template = new NFExtractor().Extract(image, NFPosition.Unknown, NFImpressionType.LiveScanPlain, out status);
+                    using (NFExtractor extractor = new NFExtractor())
+                    using (image)
+                        template = extractor.Extract(image, NFPosition.Unknown, NFImpressionType.LiveScanPlain, out status);
 
                     if (status != NfeExtractionStatus.TemplateCreated)
                     {
@@ -56,6 +58,7 @@ namespace LorsaVex.Shell
                         }
 
                         string message = $"Inlezen vingerscan mislukt: {statusString}";
+                        SendMessageToVO("voMessage:" + JsonConvert.SerializeObject(new voMessage(message, "error")));
                         return;
                     }
                 }

@@ -104,13 +104,18 @@ namespace PelriDor.Tests
         }
 
         [Fact]
-        public void StartQReader_SendsTheCodeAsCardEnter()
+        public void StartQReader_SendsTheCodeAsCardEnter_OnceWhileItStaysInView()
         {
             var writer = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.QR_CODE, Options = { Width = 200, Height = 200 } };
-            Frame(NewDir("STANDIN_WEBCAM_DIR"), writer.Write("555"));
+            string dir = NewDir("STANDIN_WEBCAM_DIR");
+            Frame(dir, writer.Write("555"), "a.png");
+            Frame(dir, new Bitmap(200, 200), "b.png"); // a frame in which the code is not read
             using (var shell = new Shell())
             {
+                int before = shell.Said().Count;
                 Assert.Equal("CardEnter{\"cardnr\":\"555\"}", shell.Ask("StartQReader", "CardEnter"));
+                System.Threading.Thread.Sleep(2000);
+                Assert.Single(shell.Said().Skip(before), x => x.StartsWith("CardEnter"));
                 shell.CloseWhenOpen<QRScreen>();
             }
         }

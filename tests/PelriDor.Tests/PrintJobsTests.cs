@@ -69,6 +69,8 @@ namespace PelriDor.Tests
             {
                 Assert.Contains("Jan de Vries Dorpsstraat 1 L1001", Pdf(shell, "PrintMagneticCardlayout2|6f1c2a1e-0b7d-4c51-9a3e-2d4f5b6c7d01"));
                 Assert.Contains(Shell.Calls(), c => (string)c["path"] == "/vo/Member/GetTempGuid" && ((string)c["body"]).Contains("6f1c2a1e-0b7d-4c51-9a3e-2d4f5b6c7d01"));
+                shell.Send("PrintMagneticCard42");
+                Shell.Until(() => Shell.Calls().Any(c => (string)c["path"] == "/vo/Member/GetTempGuid" && ((string)c["body"]).Contains("\"42\"")));
             }
         }
 
@@ -113,7 +115,8 @@ namespace PelriDor.Tests
             }
         }
 
-        // PelriDor.exe runs from a copy of its folder (the update moves the running exe aside), version 1.0.0.0.
+        // PelriDor.exe runs from a copy of its folder (the update moves the running exe aside), version 1.0.0.0,
+        // started from the folder above it.
         [Fact]
         public void CheckUpdateShell_UnpacksANewerVersionBesideTheProgram_AndLeavesTheSameVersion()
         {
@@ -127,15 +130,18 @@ namespace PelriDor.Tests
             File.WriteAllText(app + "\\settings.xml", $"<PartnerSettings><General><HardwareId>{hardwareId}</HardwareId></General></PartnerSettings>");
             using (var zipFile = new Ionic.Zip.ZipFile())
             {
+                zipFile.AddEntry("LEESMIJ.txt", "nieuw");
                 zipFile.AddEntry("LorsaVexMetHardware_Test.exe", "nieuwe versie");
                 zipFile.Save(zip);
             }
-            var program = Process.Start(new ProcessStartInfo("mono", "PelriDor.exe -noBrowser") { WorkingDirectory = app, UseShellExecute = false });
+            File.WriteAllText(Path.Combine(app, "LEESMIJ.txt"), "oud");
+            var program = Process.Start(new ProcessStartInfo("mono", "app/PelriDor.exe -noBrowser") { WorkingDirectory = root, UseShellExecute = false });
             var client = new WebClient();
             Func<string, bool> ask = message => { int before = Shell.Said(hardwareId).Count; client.UploadString(Shell.Vo + "send/" + hardwareId, message); System.Threading.Thread.Sleep(300); return Shell.Said(hardwareId).Count > before; };
             try
             {
                 Shell.Until(() => ask("IsShellConnected?"), 60);
+                File.WriteAllText(versionFile, version + "\r\n");
                 ask("CheckUpdateShell" + version);
                 Shell.Until(() => ask("IsShellConnected?"));
                 Assert.False(File.Exists(Path.Combine(app, "LorsaVexMetHardware_Test.exe")));
@@ -145,6 +151,7 @@ namespace PelriDor.Tests
                 ask("CheckUpdateShell1.0.0.1");
                 Shell.Until(() => File.Exists(Path.Combine(app, "LorsaVexMetHardware_Test.exe")));
                 Assert.Equal("nieuwe versie", File.ReadAllText(Path.Combine(app, "LorsaVexMetHardware_Test.exe")));
+                Assert.Equal("nieuw", File.ReadAllText(Path.Combine(app, "LEESMIJ.txt")));
                 Assert.True(File.Exists(app + "\\PelriDor." + version + ".exe"));
             }
             finally

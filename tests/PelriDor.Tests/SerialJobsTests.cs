@@ -79,6 +79,15 @@ namespace PelriDor.Tests
                 System.Threading.Thread.Sleep(2000);
                 Assert.False(shell.Form.IsDisposed);
                 Assert.DoesNotContain(shell.Said().Skip(before), s => s.StartsWith("voMessage"));
+
+                // the turnstile is gone before the pulse ends: VO is told, the shell stays
+                before = shell.Said().Count;
+                shell.Send("TourniquetOpen");
+                System.Threading.Thread.Sleep(300);
+                ports.Last().Kill();
+                Shell.Until(() => shell.Said().Skip(before).Any(s => s.Contains("maar deze is niet aanwezig")));
+                System.Threading.Thread.Sleep(500);
+                Assert.False(shell.Form.IsDisposed);
             }
         }
 
@@ -89,6 +98,8 @@ namespace PelriDor.Tests
             var exit = Pty("COM8");
             using (var shell = new Shell(TwoTurnstiles + Reader("0", "0", "COM8")))
             {
+                // COM7 is not there: VO is told, and the next turnstile still opens
+                Assert.Contains("maar deze is niet aanwezig", shell.Ask("TourOpenCOM7", "voMessage:"));
                 var choose = JArray.Parse(shell.Ask("TourniquetOpen", "chooseTourniquet|").Substring("chooseTourniquet|".Length));
                 Assert.Equal(new[] { "COM7", "COM8" }, choose.Select(t => (string)t["comport"]));
                 shell.Send("TourOpenCOM3");

@@ -14,6 +14,7 @@ namespace LorsaVex.Shell.Forms
         private readonly WebCamCapture webcam = new WebCamCapture();
         private readonly BarcodeReader reader = new BarcodeReader();
         private string laatsteCode;
+        private DateTime laatsteCodeGezien;
 
         public QRScreen(Action<string> sendMessageToVO)
         {
@@ -37,12 +38,20 @@ namespace LorsaVex.Shell.Forms
                 pictureBoxWebcam.Image = e.WebCamImage;
                 Result result = reader.Decode((Bitmap)e.WebCamImage);
                 string code = result?.Text;
-                // Dezelfde code niet opnieuw zolang hij in beeld blijft
+                // Dezelfde code niet opnieuw zolang hij in beeld blijft (een beeld zonder code tussendoor telt niet)
                 if (code != null && code != laatsteCode)
                 {
                     sendMessageToVO("CardEnter" + JsonConvert.SerializeObject(new { cardnr = code }));
                 }
-                laatsteCode = code;
+                if (code != null)
+                {
+                    laatsteCode = code;
+                    laatsteCodeGezien = DateTime.Now;
+                }
+                else if (DateTime.Now - laatsteCodeGezien > TimeSpan.FromSeconds(1))
+                {
+                    laatsteCode = null;
+                }
             }
             catch (Exception ex)
             {
