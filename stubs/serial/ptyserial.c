@@ -14,15 +14,16 @@ static int lines[1024];
 
 /* And ReadExisting on an empty port gives "" as on Windows: Mono asks FIONREAD, then polls ReadTimeout long
  * and throws; the poll that the same thread makes next, on that pty, right after FIONREAD found it empty,
- * returns at once, so 0 bytes are read. Any other poll or a close of that fd drops the mark. */
+ * returns at once, so 0 bytes are read. Any other poll or a close of that fd (on any thread) drops the mark. */
 #include <poll.h>
-static __thread int empty = -1;
+static __thread int empty = -1, emptyCloses;
+static int closes[1024]; /* how often each fd number was closed: a reused number is another port */
 
 int poll(struct pollfd *fds, nfds_t n, int timeout)
 {
     static int (*real_poll)(struct pollfd *, nfds_t, int);
     if (!real_poll) real_poll = (int (*)(struct pollfd *, nfds_t, int))dlsym(RTLD_NEXT, "poll");
-    int marked = n == 1 && fds[0].fd == empty;
+    int marked = n == 1 && fds[0].fd == empty && __atomic_load_n(&closes[empty], __ATOMIC_SEQ_CST) == emptyCloses;
     empty = -1;
     if (marked) {
         fds[0].revents = fds[0].events & POLLIN;
@@ -36,6 +37,7 @@ int close(int fd)
     static int (*real_close)(int);
     if (!real_close) real_close = (int (*)(int))dlsym(RTLD_NEXT, "close");
     if (fd == empty) empty = -1;
+    if (fd >= 0 && fd < 1024) __atomic_add_fetch(&closes[fd], 1, __ATOMIC_SEQ_CST);
     return real_close(fd);
 }
 
@@ -58,7 +60,10 @@ int ioctl(int fd, unsigned long request, ...)
     if (!real_ioctl) real_ioctl = (int (*)(int, unsigned long, ...))dlsym(RTLD_NEXT, "ioctl");
 
     int rc = real_ioctl(fd, request, arg);
-    if (request == FIONREAD) empty = rc == 0 && *(int *)arg == 0 && isatty(fd) ? fd : -1;
+    if (request == FIONREAD) {
+        empty = rc == 0 && *(int *)arg == 0 && fd >= 0 && fd < 1024 && isatty(fd) ? fd : -1;
+        if (empty >= 0) emptyCloses = __atomic_load_n(&closes[fd], __ATOMIC_SEQ_CST);
+    }
     if (rc == -1 && (errno == ENOTTY || errno == EINVAL) && fd >= 0 && fd < 1024 && isatty(fd) &&
         (request == TIOCMGET || request == TIOCMSET || request == TIOCMBIS || request == TIOCMBIC)) {
         int *bits = arg;
