@@ -49,20 +49,18 @@ namespace Neurotec.DeviceManager
 
 		private static void OnScannerAdded(IntPtr hScanner, IntPtr pParam)
 		{
-			int count;
 			FPScannerMan[] managers;
 			FPScanner[] scanners;
 			lock (fpScannerMans)
 			{
-				count = fpScannerMans.Count;
 				managers = fpScannerMans.ToArray();
-				scanners = new FPScanner[count];
-				for (int i = 0; i != count; i++)
+				scanners = new FPScanner[managers.Length];
+				for (int i = 0; i != managers.Length; i++)
 				{
 					scanners[i] = managers[i].Scanners.OnAdded(hScanner);
 				}
 			}
-			for (int i = 0; i != count; i++)
+			for (int i = 0; i != managers.Length; i++)
 			{
 				FPScannerMan fpScannerMan = managers[i];
 				FPScannerManScannerEventArgs scannerEventArgs = new FPScannerManScannerEventArgs(scanners[i]);
@@ -80,22 +78,20 @@ namespace Neurotec.DeviceManager
 
 		private static void OnScannerRemoved(IntPtr hScanner, IntPtr pParam)
 		{
-			int count;
 			FPScannerMan[] managers;
 			FPScanner[] scanners;
 			lock (fpScannerMans)
 			{
-				count = fpScannerMans.Count;
 				managers = fpScannerMans.ToArray();
-				scanners = new FPScanner[count];
-				for (int i = 0; i != count; i++)
+				scanners = new FPScanner[managers.Length];
+				for (int i = 0; i != managers.Length; i++)
 				{
 					scanners[i] = managers[i].Scanners.OnRemoved(hScanner);
 				}
 			}
 			try
 			{
-				for (int i = 0; i != count; i++)
+				for (int i = 0; i != managers.Length; i++)
 				{
 					FPScannerMan fpScannerMan = managers[i];
 					FPScannerManScannerEventArgs scannerEventArgs = new FPScannerManScannerEventArgs(scanners[i]);
@@ -112,7 +108,7 @@ namespace Neurotec.DeviceManager
 			}
 			finally
 			{
-				for (int i = 0; i != count; i++)
+				for (int i = 0; i != managers.Length; i++)
 				{
 					if (scanners[i] != null)
 					{

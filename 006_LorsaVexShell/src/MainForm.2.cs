@@ -356,8 +356,9 @@ namespace LorsaVex.Shell
                             dynObject["screen1height"] = Screen.PrimaryScreen.Bounds.Height;
                             if(Screen.AllScreens.Count() > 1)
                             {
-                                dynObject["screen2width"] = Screen.AllScreens.First(x => !x.Primary).Bounds.Width;
-                                dynObject["screen2height"] = Screen.AllScreens.First(x => !x.Primary).Bounds.Height;
+                                var screen2 = Screen.AllScreens.First(x => !x.Primary).Bounds;
+                                dynObject["screen2width"] = screen2.Width;
+                                dynObject["screen2height"] = screen2.Height;
                             }
                             else
                             {

@@ -145,19 +145,20 @@ namespace LorsaVex.Shell
                         currentFileName = Application.StartupPath + "\\PelriDor." + Application.ProductVersion + ".exe";
                         using (ZipFile zfile = new ZipFile(Application.StartupPath + "\\LorsaVexMetHardware.zip"))
                         {
-                            foreach (var entry in zfile.EntryFileNames)
+                            foreach (var fe in zfile.EntryFileNames)
                             {
-                                string fe = Path.Combine(Application.StartupPath, entry);
-                                if (File.Exists(fe))
+                                string path = Path.Combine(Application.StartupPath, fe);
+                                if (File.Exists(path))
                                 {
-                                    int n = fe.LastIndexOfAny(new[] { '/', '\\' });
+                                    int n = fe.LastIndexOf('/');
                                     string addfile = "";
                                     if (n >= 0)
                                         addfile = fe.Substring(0, n + 1) + "remove_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + fe.Substring(n + 1);
                                     else
                                         addfile = "remove_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + fe;
-                                    File.Move(fe, addfile);
-                                    undoMoves.Add(fe, addfile);
+                                    addfile = Path.Combine(Application.StartupPath, addfile);
+                                    File.Move(path, addfile);
+                                    undoMoves.Add(path, addfile);
                                 }
                             }
                             zfile.ExtractAll(Application.StartupPath);
