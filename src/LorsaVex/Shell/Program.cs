@@ -1,9 +1,8 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using LorsaVex.Shell;
 
-namespace PelriDor
+namespace LorsaVex.Shell
 {
     static class Program
     {

@@ -9,7 +9,6 @@ using System.Management;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
-using PelriDor;
 using LorsaVex.Shell.Classes;
 using WebCam_Capture;
 
