@@ -87,31 +87,31 @@ namespace Neurotec.DeviceManager
 
 		#region Imports
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern IntPtr CameraTypeOf();
 
-		[DllImport("NDeviceManager", CharSet = CharSet.Unicode)]
+		[DllImport(NDeviceManager.DllName, CharSet = CharSet.Unicode)]
 		private static extern int CameraGetId(IntPtr hCamera, [Out] byte[] value);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int CameraGetVideoFormats(IntPtr hCamera, [Out] CameraVideoFormat[] videoFormats);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int CameraGetVideoFormat(IntPtr hCamera, out CameraVideoFormat videoFormat);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int CameraSetVideoFormat(IntPtr hCamera, [In] ref CameraVideoFormat videoFormat);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int CameraIsCapturing(IntPtr hCamera, out bool value);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int CameraStartCapturing(IntPtr hCamera);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int CameraStopCapturing(IntPtr hCamera);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int CameraGetCurrentFrame(IntPtr hCamera, out IntPtr hImage);
 
 		#endregion
@@ -296,13 +296,13 @@ namespace Neurotec.DeviceManager
 		{
 			#region Imports
 
-			[DllImport("NDeviceManager")]
+			[DllImport(NDeviceManager.DllName)]
 			private static extern int CameraManGetCameraCount(out int value);
 
-			[DllImport("NDeviceManager")]
+			[DllImport(NDeviceManager.DllName)]
 			private static extern int CameraManGetCamera(int index, out IntPtr value);
 
-			[DllImport("NDeviceManager", CharSet = CharSet.Unicode)]
+			[DllImport(NDeviceManager.DllName, CharSet = CharSet.Unicode)]
 			private static extern int CameraManGetCameraById([In] byte[] id, out IntPtr value);
 
 			#endregion
@@ -358,10 +358,10 @@ namespace Neurotec.DeviceManager
 
 		#region Imports
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int CameraManInitialize();
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern void CameraManUninitialize();
 
 		#endregion

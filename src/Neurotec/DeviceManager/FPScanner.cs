@@ -74,34 +74,34 @@ namespace Neurotec.DeviceManager
 
 		#region Imports
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern IntPtr FPScannerTypeOf();
 
-		[DllImport("NDeviceManager", CharSet = CharSet.Unicode)]
+		[DllImport(NDeviceManager.DllName, CharSet = CharSet.Unicode)]
 		private static extern int FPScannerGetId(IntPtr hScanner, [Out] byte[] value);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int FPScannerIsCapturing(IntPtr hScanner, out bool value);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int FPScannerSetIsCapturingChangedCallback(IntPtr hScanner, FPScannerCallback pCallback, IntPtr pParam);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int FPScannerSetFingerPlacedCallback(IntPtr hScanner, FPScannerCallback pCallback, IntPtr pParam);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int FPScannerSetFingerRemovedCallback(IntPtr hScanner, FPScannerCallback pCallback, IntPtr pParam);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int FPScannerSetImageScannedCallback(IntPtr hScanner, FPScannerImageScannedCallback pCallback, IntPtr pParam);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int FPScannerStartCapturing(IntPtr hScanner);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int FPScannerStartCapturingForOneImage(IntPtr hScanner);
 
-		[DllImport("NDeviceManager")]
+		[DllImport(NDeviceManager.DllName)]
 		private static extern int FPScannerStopCapturing(IntPtr hScanner);
 
 		#endregion
