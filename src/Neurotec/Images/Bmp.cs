@@ -324,9 +324,9 @@ namespace Neurotec.Images
 							for (uint i = 0; i != paletteLength; i++)
 							{
 								Color paletteEntry = paletteEntries[i];
-								NRgbA nativePaletteEntry1 = new NRgbA(paletteEntry.R, paletteEntry.G, paletteEntry.B, paletteEntry.A);
-								Marshal.StructureToPtr(nativePaletteEntry1, nativePaletteEntry, false);
-								nativePaletteEntry = (IntPtr)((long)(IntPtr)nativePaletteEntry + size);
+								NRgbA nativeColor = new NRgbA(paletteEntry.R, paletteEntry.G, paletteEntry.B, paletteEntry.A);
+								Marshal.StructureToPtr(nativeColor, nativePaletteEntry, false);
+								nativePaletteEntry = (IntPtr)((long)nativePaletteEntry + size);
 							}
 						}
 						else
@@ -336,9 +336,9 @@ namespace Neurotec.Images
 							for (uint i = 0; i != paletteLength; i++)
 							{
 								Color paletteEntry = paletteEntries[i];
-								NRgb nativePaletteEntry1 = new NRgb(paletteEntry.R, paletteEntry.G, paletteEntry.B);
-								Marshal.StructureToPtr(nativePaletteEntry1, nativePaletteEntry, false);
-								nativePaletteEntry = (IntPtr)((long)(IntPtr)nativePaletteEntry + size);
+								NRgb nativeColor = new NRgb(paletteEntry.R, paletteEntry.G, paletteEntry.B);
+								Marshal.StructureToPtr(nativeColor, nativePaletteEntry, false);
+								nativePaletteEntry = (IntPtr)((long)nativePaletteEntry + size);
 							}
 						}
 					}
@@ -531,27 +531,27 @@ namespace Neurotec.Images
 					if (paletteEntriesHasAlphaChannel)
 					{
 						Type structType = typeof(NRgbA);
-						IntPtr intPtr = paletteEntriesPtr;
+						IntPtr nativePaletteEntryPtr = paletteEntriesPtr;
 						uint incrementor = (uint)Marshal.SizeOf(typeof(NRgbA));
 						for (uint i = 0; i != paletteEntriesLength; i++)
 						{
-							NRgbA nativePaletteEntry = (NRgbA)Marshal.PtrToStructure(intPtr, structType);
+							NRgbA nativePaletteEntry = (NRgbA)Marshal.PtrToStructure(nativePaletteEntryPtr, structType);
 							paletteEntries[i] = Color.FromArgb(nativePaletteEntry.Alpha, nativePaletteEntry.Red,
 								nativePaletteEntry.Green, nativePaletteEntry.Blue);
-							intPtr = (IntPtr)(((long)(IntPtr)intPtr) + incrementor);
+							nativePaletteEntryPtr = (IntPtr)((long)nativePaletteEntryPtr + incrementor);
 						}
 					}
 					else
 					{
 						Type structType = typeof(NRgb);
-						IntPtr intPtr = paletteEntriesPtr;
+						IntPtr nativePaletteEntryPtr = paletteEntriesPtr;
 						uint incrementor = (uint)Marshal.SizeOf(typeof(NRgb));
 						for (uint i = 0; i != paletteEntriesLength; i++)
 						{
-							NRgb nativePaletteEntry = (NRgb)Marshal.PtrToStructure(intPtr, structType);
+							NRgb nativePaletteEntry = (NRgb)Marshal.PtrToStructure(nativePaletteEntryPtr, structType);
 							paletteEntries[i] = Color.FromArgb(nativePaletteEntry.Red, nativePaletteEntry.Green,
 								nativePaletteEntry.Blue);
-							intPtr = (IntPtr)(((long)(IntPtr)intPtr) + incrementor);
+							nativePaletteEntryPtr = (IntPtr)((long)nativePaletteEntryPtr + incrementor);
 						}
 					}
 					bitmap.Palette = palette;

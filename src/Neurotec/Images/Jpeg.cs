@@ -23,7 +23,7 @@ namespace Neurotec.Images
 		private static extern int JpegLoadImageFromStream(IntPtr hStream, out IntPtr hImage);
 
 		[DllImport("NImages", CharSet = CharSet.Unicode)]
-		private static extern int JpegSaveImageToFile(IntPtr hImage, int quality, [In]byte[] fileNamefileName);
+		private static extern int JpegSaveImageToFile(IntPtr hImage, int quality, [In]byte[] fileName);
 
 		[DllImport("NImages")]
 		private static extern int JpegSaveImageToMemory(IntPtr hImage, int quality, out IntPtr buffer, out UIntPtr bufferLength);

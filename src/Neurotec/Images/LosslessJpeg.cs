@@ -9,7 +9,7 @@ namespace Neurotec.Images
 		#region Unmanaged methods
 
 		[DllImport("NImages", CharSet = CharSet.Unicode)]
-		private static extern int LosslessJpegSaveImageToFile(IntPtr hImage, [In]byte[] fileNamefileName);
+		private static extern int LosslessJpegSaveImageToFile(IntPtr hImage, [In]byte[] fileName);
 
 		[DllImport("NImages")]
 		private static extern int LosslessJpegSaveImageToMemory(IntPtr hImage, out IntPtr buffer, out UIntPtr bufferLength);

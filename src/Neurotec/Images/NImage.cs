@@ -756,7 +756,7 @@ namespace Neurotec.Images
 		/// <seealso cref="NImageFormat"/>
 		public void Save(string fileName)
 		{
-			Save(fileName, (NImageFormat)null);
+			Save(fileName, null);
 		}
 
 		/// <summary>

@@ -437,8 +437,7 @@ namespace Neurotec.Images
 				{
 					throw new FormatException("Invalid image format");
 				}
-				NImage wrapper = NImage.FromBitmap(image);
-				return wrapper;
+				return NImage.FromBitmap(image);
 			}
 		}
 	}
@@ -567,7 +566,7 @@ namespace Neurotec.Images
 		private static extern int NImageFormatGetJpeg2K(out IntPtr value);
 
 		[DllImport("NImages", EntryPoint = "NImageFormatOpenFile", CharSet = CharSet.Unicode)]
-		private static extern int NImageFormatOpenFile(IntPtr hImageFormat, [In] byte[] fileName, out IntPtr hmageFile);
+		private static extern int NImageFormatOpenFile(IntPtr hImageFormat, [In] byte[] fileName, out IntPtr hImageFile);
 
 		[DllImport("NImages", EntryPoint = "NImageFormatOpenFileFromMemory")]
 		private static extern int NImageFormatOpenFileFromMemory(IntPtr hImageFormat, IntPtr buffer, UIntPtr bufferLength, out IntPtr hImageFile);

@@ -81,7 +81,6 @@ namespace Neurotec.Images
 		public static string GetSaveFileFilterString()
 		{
 			StringBuilder result = new StringBuilder();
-			string fileFilter;
 			foreach (NImageFormat format in NImageFormat.Formats)
 			{
 				if (format.CanWrite)
@@ -90,8 +89,7 @@ namespace Neurotec.Images
 					{
 						result.Append('|');
 					}
-					fileFilter = format.FileFilter;
-					result.AppendFormat("{0} Files ({1})|{1}", format.Name, fileFilter);
+					result.AppendFormat("{0} Files ({1})|{1}", format.Name, format.FileFilter);
 				}
 			}
 			return result.ToString();

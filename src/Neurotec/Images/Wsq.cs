@@ -109,11 +109,11 @@ namespace Neurotec.Images
 		public static NBuffer SaveImage(NImage image, float bitRate)
 		{
 			if (image == null) throw new ArgumentNullException("image");
-			IntPtr handle;
+			IntPtr buffer;
             UIntPtr bufferLength;
-            NResult.Check(WsqSaveImageToMemory(image.Handle, bitRate, out handle, out bufferLength));
+            NResult.Check(WsqSaveImageToMemory(image.Handle, bitRate, out buffer, out bufferLength));
 			GC.KeepAlive(image);
-            return NBuffer.Wrap(handle, bufferLength);
+            return NBuffer.Wrap(buffer, bufferLength);
 		}
 
 		public static void SaveImage(NImage image, Stream stream)
