@@ -89,25 +89,25 @@ namespace Neurotec.Biometrics
 
       public static NLExtractor FromHandle(IntPtr handle, bool ownsHandle)
       {
-         NLExtractor rh = new NLExtractor(handle, false);
+         NLExtractor extractor = new NLExtractor(handle, false);
          if (ownsHandle)
          {
-            rh.ClaimHandle();
+            extractor.ClaimHandle();
          }
 
-         return rh;
+         return extractor;
       }
 
       [Obsolete("Use NativeType.GetParameter instead.")]
       public static object GetStaticParameter(ushort parameterId)
       {
-         return NativeType.GetParameter((NObject)null, 0, parameterId);
+         return NativeType.GetParameter(null, 0, parameterId);
       }
 
       [Obsolete("Use NativeType.SetParameter instead.")]
       public static void SetStaticParameter(ushort parameterId, object value)
       {
-         NativeType.SetParameter((NObject)null, 0, parameterId, value);
+         NativeType.SetParameter(null, 0, parameterId, value);
       }
 
       public static NLTemplate Compress(NLTemplate template, NleTemplateSize compressedTemplateSize)
