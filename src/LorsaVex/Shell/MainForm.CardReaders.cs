@@ -30,7 +30,6 @@ namespace LorsaVex.Shell
             try
             {
 
-                SerialPort sp = sender as SerialPort;
                 List<string> ontvangst = new List<string>();
                 SerialPort serialPort = sender as SerialPort;
                 serialPort.ReadTimeout = 100; // 100 milliseconds
@@ -47,7 +46,7 @@ namespace LorsaVex.Shell
                     }
                     catch (Exception)
                     {
-                        readBuffer = sp.ReadExisting() + TijdelijkeInhoud;
+                        readBuffer = serialPort.ReadExisting() + TijdelijkeInhoud;
                         TijdelijkeInhoud = "";
                         readBuffer = Functions.OnlyNumbersAndLetters(readBuffer);
                         ontvangst.Add(readBuffer);
@@ -55,12 +54,12 @@ namespace LorsaVex.Shell
                     }
                 }
 
-                int GoodString = 0;
-                while (GoodString < ontvangst.Count)
+                int goodIndex = 0;
+                while (goodIndex < ontvangst.Count)
                 {
-                    if (SkipText.Contains(";" + ontvangst[GoodString] + ";"))
+                    if (SkipText.Contains(";" + ontvangst[goodIndex] + ";"))
                     {
-                        ++GoodString;
+                        ++goodIndex;
                     }
                     else
                     {
@@ -68,14 +67,14 @@ namespace LorsaVex.Shell
                     }
                 }
                 readBuffer = "";
-                if (GoodString < ontvangst.Count)
+                if (goodIndex < ontvangst.Count)
                 {
-                    readBuffer += ontvangst[GoodString];
+                    readBuffer += ontvangst[goodIndex];
                 }
                 if (readBuffer != "" && DateTime.Now.Ticks - iTijdLaatste > 5000000)
                 {
-                    portInfo rp = ReaderPermissionsNew[sp.PortName];
-                    if (registercard && rp.Toekennen)
+                    portInfo readerPermissions = ReaderPermissionsNew[serialPort.PortName];
+                    if (registercard && readerPermissions.Toekennen)
                     {
                         registercard = false;
                         if (autoDetectComForm.InvokeRequired)
@@ -134,7 +133,7 @@ namespace LorsaVex.Shell
                                 //iedereen is bekend word de kaart heropend
                                 dynamic openReaderData = new
                                 {
-                                    rp = rp,
+                                    rp = readerPermissions,
                                     cardnr = cardnr
                                 };
 
@@ -161,7 +160,7 @@ namespace LorsaVex.Shell
                                 //iedereen is bekend word de kaart heropend
                                 dynamic openReaderData = new
                                 {
-                                    rp = rp,
+                                    rp = readerPermissions,
                                     cardnr = cardnr
                                 };
 
@@ -183,21 +182,21 @@ namespace LorsaVex.Shell
                         }
                         onlyCashRegister = false;
                         dynamic cashData = new ExpandoObject();
-                        cashData.rp = rp;
+                        cashData.rp = readerPermissions;
                         cashData.cardnr = readBuffer;
 
                         SendMessageToVO("CardEnter" + JsonConvert.SerializeObject(cashData));
                     }
-                    else if (rp.Balie)
+                    else if (readerPermissions.Balie)
                     {
                         myWebClient client = new myWebClient(token);
 
                         string code = "";
-                        SerialPortClass sp2 = lezer.FirstOrDefault(x => x.serialPort == sp);
+                        SerialPortClass reader = lezer.FirstOrDefault(x => x.serialPort == serialPort);
 
-                        if (sp2 != null)
+                        if (reader != null)
                         {
-                            code = sp2.code;
+                            code = reader.code;
 
                         }
 
@@ -206,7 +205,7 @@ namespace LorsaVex.Shell
                             cardLink = readBuffer,
                             id = lorsaVexKey,
                             code = code,
-                            readerName = sp.PortName,
+                            readerName = serialPort.PortName,
                             forceNetwork = true
                         };
 
@@ -223,30 +222,30 @@ namespace LorsaVex.Shell
 
 
 
-                        bool messageError = false;
+                        bool messageOk = false;
                         string messageType = Convert.ToString(dynObjCard.messageType);
                         switch (messageType)
                         {
                             case "error":
                                 break;
                             case "warn":
-                                messageError = true;
+                                messageOk = true;
                                 break;
                             case "success":
-                                messageError = true;
+                                messageOk = true;
                                 break;
                             case "info":
-                                messageError = true;
+                                messageOk = true;
                                 break;
                         }
 
-                        if (messageError)
+                        if (messageOk)
                         {
                             string portName = Convert.ToString(dynObjCard.portName);
 
                             if (string.IsNullOrWhiteSpace(portName))
                             {
-                                lastReaderPort = sp.PortName;
+                                lastReaderPort = serialPort.PortName;
                                 Task.Factory.StartNew(() => messageReceived("TourniquetOpen"));
                             }
                             else
@@ -258,9 +257,9 @@ namespace LorsaVex.Shell
                     else
                     {
                         dynamic objData = new ExpandoObject();
-                        objData.rp = rp;
+                        objData.rp = readerPermissions;
                         objData.cardnr = readBuffer;
-                        objData.portName = sp.PortName;
+                        objData.portName = serialPort.PortName;
                         SendMessageToVO("CardEnter" + JsonConvert.SerializeObject(objData));
                     }
                 }
@@ -268,9 +267,9 @@ namespace LorsaVex.Shell
 
                 iTijdLaatste = DateTime.Now.Ticks;
             }
-            catch (Exception x)
+            catch (Exception ex)
             {
-                handleException(x, "LezerDataOntvangen");
+                handleException(ex, "LezerDataOntvangen");
             }
         }
 

@@ -65,7 +65,7 @@ namespace LorsaVex.Shell
             // timerTourniquet
             // 
             this.timerTourniquet.SynchronizingObject = this;
-            this.timerTourniquet.Elapsed += new System.Timers.ElapsedEventHandler(this.timer1_Tick);
+            this.timerTourniquet.Elapsed += new System.Timers.ElapsedEventHandler(this.timerTourniquet_Tick);
             // 
             // timerCheckOpen
             // 

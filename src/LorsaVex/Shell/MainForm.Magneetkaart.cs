@@ -36,7 +36,6 @@ namespace LorsaVex.Shell {
 
                     while(Convert.ToString(result["result"] + "") == "ok") {
                         String printer = Functions.TryGetAddElementValue(configMagneetkaartLayout, "PrinterName", "");
-                        String name = Functions.TryGetAddElementValue(configMagneetkaartLayout, "PrinterName", "");
 
                         MyPrintClass printObj = new MyPrintClass();
                         GetDefaults(layout);

@@ -140,8 +140,7 @@ namespace LorsaVex.Shell
 
                 if (MKshowPhoto)
                 {
-                    string converter = pc.MemberPicture;
-                    byte[] memberPicture = Convert.FromBase64String(converter);
+                    byte[] memberPicture = Convert.FromBase64String(pc.MemberPicture);
 
                     //-- Create a writeable stream
                     MemoryStream stream = new MemoryStream(memberPicture, 0, memberPicture.Length);
@@ -151,10 +150,10 @@ namespace LorsaVex.Shell
 
                     //-- Calculating image aspect ratio
                     //  opgepast voor waardes 0 !
-                    Int32 imgHeight = img.Width;
-                    Int32 imgWidth = img.Height;
-                    Int32 imgWidth2 = MKfotoH*imgHeight/imgWidth;
-                    Int32 imgHeight2 = MKfotoW*imgWidth/imgHeight;
+                    Int32 imgWidth = img.Width;
+                    Int32 imgHeight = img.Height;
+                    Int32 imgWidth2 = MKfotoH*imgWidth/imgHeight;
+                    Int32 imgHeight2 = MKfotoW*imgHeight/imgWidth;
 
                     if (imgWidth2 > MKfotoW)
                     {
@@ -209,8 +208,8 @@ namespace LorsaVex.Shell
             {
                 handleException(exc, "printMagneetkaart");
                 LogIt("Fout bij afdrukken:");
-                for (Exception idx = exc; idx != null; idx = idx.InnerException)
-                    LogIt(":" + idx.Message);
+                for (Exception inner = exc; inner != null; inner = inner.InnerException)
+                    LogIt(":" + inner.Message);
             }
         }
     }

@@ -203,16 +203,16 @@ namespace LorsaVex.Shell
                             var customerWidth = Screen.PrimaryScreen.Bounds.Width - 400;
                             var customerHeight = Screen.PrimaryScreen.Bounds.Height - 200;
 
-                            var windowWidth = 400;
-                            var windowHeight = 200;
+                            var windowLeft = 400;
+                            var windowTop = 200;
 
                             var customerScreen = Screen.AllScreens.FirstOrDefault(x => !x.Primary);
                             if (customerScreen != null)
                             {
                                 customerWidth = customerScreen.Bounds.Width;
                                 customerHeight = customerScreen.Bounds.Height;
-                                windowWidth = customerScreen.Bounds.Left;
-                                windowHeight = customerScreen.Bounds.Top;
+                                windowLeft = customerScreen.Bounds.Left;
+                                windowTop = customerScreen.Bounds.Top;
                             }
                             break;
                         }
@@ -424,8 +424,8 @@ namespace LorsaVex.Shell
                             }
                             else if (message.StartsWith("CreatePhoto", StringComparison.Ordinal))
                             {
-                                var currentVersionNr = message.Substring(11);
-                                createPhoto(currentVersionNr);
+                                var photoTarget = message.Substring(11);
+                                createPhoto(photoTarget);
                             }
                             else if (message.StartsWith("Pin", StringComparison.Ordinal))
                             {
@@ -457,7 +457,7 @@ namespace LorsaVex.Shell
                                     SendMessageToVO("PinReady" + checkPin + "-");
                                     return;
                                 };
-                                var portName = elementPinComport.Value.ToString();
+                                var portName = elementPinComport.Value;
                                 var pinAmount = message.Substring(4);
                                 Pin(checkPin, pinAmount, portName);
                                 return;
@@ -497,8 +497,8 @@ namespace LorsaVex.Shell
                                 var browserProcess = new Process();
                                 browserProcess.StartInfo.Arguments = "--app=\"" + url.Replace("\\", "%5C").Replace("\"", "%22") + "\" --start-maximized";
 
-                                var ok = true;
-                                if (ok)
+                                var browserNotStarted = true;
+                                if (browserNotStarted)
                                 {
                                     try
                                     {
@@ -509,7 +509,7 @@ namespace LorsaVex.Shell
                                         }
                                         browserProcess.StartInfo.FileName = processFilename;
                                         browserProcess.Start();
-                                        ok = false;
+                                        browserNotStarted = false;
                                     }
                                     catch (Exception)
                                     {
@@ -517,7 +517,7 @@ namespace LorsaVex.Shell
                                     }
                                 }
 
-                                if (ok)
+                                if (browserNotStarted)
                                 {
                                     try
                                     {
@@ -525,7 +525,7 @@ namespace LorsaVex.Shell
                                         processFilename = "chrome.exe";
                                         browserProcess.StartInfo.FileName = processFilename;
                                         browserProcess.Start();
-                                        ok = false;
+                                        browserNotStarted = false;
                                     }
                                     catch (Exception)
                                     {
@@ -534,7 +534,7 @@ namespace LorsaVex.Shell
                                 }
 
 
-                                if (ok)
+                                if (browserNotStarted)
                                 {
                                     try
                                     {
@@ -542,7 +542,7 @@ namespace LorsaVex.Shell
                                         processFilename = "msedge.exe";
                                         browserProcess.StartInfo.FileName = processFilename;
                                         browserProcess.Start();
-                                        ok = false;
+                                        browserNotStarted = false;
                                     }
                                     catch (Exception)
                                     {
@@ -550,7 +550,7 @@ namespace LorsaVex.Shell
                                     }
                                 }
 
-                                if (ok)
+                                if (browserNotStarted)
                                 {
                                     MessageBox.Show("LorsaVex met hardware kan geen geschikte browser vinden om op te starten");
                                     allowClose = true;
@@ -582,9 +582,9 @@ namespace LorsaVex.Shell
                             else if (message.StartsWith("RemoveFinger", StringComparison.Ordinal))
                             {
                                 memberId = Convert.ToInt32(message.Substring(12));
-                                var user = new LorsaVex.Shell.Classes.myWebClient(token);
+                                var webClient = new LorsaVex.Shell.Classes.myWebClient(token);
                                 var data = new d<int>(memberId);
-                                var stringResult = user.UploadJson(Functions.apiUrl + "vo/Fingers/Remove", JsonConvert.SerializeObject(data));
+                                var stringResult = webClient.UploadJson(Functions.apiUrl + "vo/Fingers/Remove", JsonConvert.SerializeObject(data));
                                 dynamic result = JsonConvert.DeserializeObject(stringResult);
                                 if (Convert.ToString(result["result"] + "") == "ok")
                                 {
@@ -894,14 +894,14 @@ namespace LorsaVex.Shell
                             else if (message.StartsWith("PrintMagneticCard", StringComparison.Ordinal))
                             {
                                 var layout = "";
-                                var tempPinAmount = message.Substring(17);
-                                if (tempPinAmount.StartsWith("layout", StringComparison.Ordinal))
+                                var memberGuid = message.Substring(17);
+                                if (memberGuid.StartsWith("layout", StringComparison.Ordinal))
                                 {
-                                    var pin = tempPinAmount.IndexOf('|');
-                                    layout = tempPinAmount.Substring(6, pin - 6);
-                                    tempPinAmount = tempPinAmount.Substring(pin + 1);
+                                    var separator = memberGuid.IndexOf('|');
+                                    layout = memberGuid.Substring(6, separator - 6);
+                                    memberGuid = memberGuid.Substring(separator + 1);
                                 }
-                                printMagneetkaart(tempPinAmount, layout);
+                                printMagneetkaart(memberGuid, layout);
                             }
                             else if (message.StartsWith("scanAttachment", StringComparison.Ordinal))
                             {

@@ -43,10 +43,10 @@ namespace LorsaVex.Shell
 
                 if (xmlTourniquetList != null)
                 {
-                    foreach (var BE in xmlTourniquetList.Elements("Tourniquet"))
+                    foreach (var tourniquetElement in xmlTourniquetList.Elements("Tourniquet"))
                     {
-                        tourniquetsFound.Add(BE);
-                        sendTourniquetsFound.Add(new sendT() { comport = BE.Element("Comport").Value, description = BE.Element("Description").Value });
+                        tourniquetsFound.Add(tourniquetElement);
+                        sendTourniquetsFound.Add(new sendT() { comport = tourniquetElement.Element("Comport").Value, description = tourniquetElement.Element("Description").Value });
                     }
                 }
 

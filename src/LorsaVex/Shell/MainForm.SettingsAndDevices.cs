@@ -353,15 +353,15 @@ namespace LorsaVex.Shell
             {
                 timerCheckOpen.Stop();
                 int speed = 1200;
-                Boolean test = true;
+                Boolean setDtrRts = true;
                 if (tourniquetUSB)
                 {
                     speed = 9600;
-                    test = false;
+                    setDtrRts = false;
                 }
                 using (var sp = new SerialPort(_tourniquet.PortName, speed, Parity.None, 8, StopBits.One))
                 {
-                    if (test)
+                    if (setDtrRts)
                     {
                         sp.DtrEnable = true;
                         sp.RtsEnable = true;
@@ -382,7 +382,7 @@ namespace LorsaVex.Shell
 
         }
 
-        private void timer1_Tick(object sender, EventArgs e)
+        private void timerTourniquet_Tick(object sender, EventArgs e)
         {
             try
             {
@@ -426,7 +426,7 @@ namespace LorsaVex.Shell
             }
             catch (Exception ex)
             {
-                handleException(ex,"timer1_Tick");
+                handleException(ex,"timerTourniquet_Tick");
             }
             if (openQueue.Count > 0) {
                 openQueue.RemoveAt(0);
@@ -611,9 +611,9 @@ namespace LorsaVex.Shell
                 {
                     settings.Root.Add(new XElement("Tourniquets"));
                 }
-                XElement readers = myXml.Elements("Tourniquets").FirstOrDefault();
-                IEnumerable<XElement> reader = readers.Elements("Tourniquet");
-                foreach (XElement element in reader)
+                XElement tourniquets = myXml.Elements("Tourniquets").FirstOrDefault();
+                IEnumerable<XElement> tourniquetElements = tourniquets.Elements("Tourniquet");
+                foreach (XElement element in tourniquetElements)
                 {
                     checkResult = true;
                     break;

@@ -92,11 +92,11 @@ namespace LorsaVex.Shell
                 }
 
                 fileList = Directory.EnumerateFiles(Application.StartupPath, "remove_*.*", SearchOption.AllDirectories);
-                foreach (var fr in fileList)
+                foreach (var removeFile in fileList)
                 {
                     try
                     {
-                        File.Delete(fr);
+                        File.Delete(removeFile);
                     }
                     catch (Exception) { }
                 }
@@ -130,8 +130,8 @@ namespace LorsaVex.Shell
                             }
                             catch (Exception)
                             {
-                                string ww = string.Format("De nieuwe hardware update is mislukt.\r\nVerwijder a.u.b. handmatig '{0}' en start het programma opnieuw op.", Application.StartupPath + "\\PelriDor." + Application.ProductVersion + ".exe");
-                                MessageBox.Show(ww.ToString());
+                                string errorMessage = string.Format("De nieuwe hardware update is mislukt.\r\nVerwijder a.u.b. handmatig '{0}' en start het programma opnieuw op.", Application.StartupPath + "\\PelriDor." + Application.ProductVersion + ".exe");
+                                MessageBox.Show(errorMessage);
                                 Close();
                                 return;
                             }
@@ -145,20 +145,20 @@ namespace LorsaVex.Shell
                         currentFileName = Application.StartupPath + "\\PelriDor." + Application.ProductVersion + ".exe";
                         using (ZipFile zfile = new ZipFile(Application.StartupPath + "\\LorsaVexMetHardware.zip"))
                         {
-                            foreach (var fe in zfile.EntryFileNames)
+                            foreach (var entryName in zfile.EntryFileNames)
                             {
-                                string path = Path.Combine(Application.StartupPath, fe);
+                                string path = Path.Combine(Application.StartupPath, entryName);
                                 if (File.Exists(path))
                                 {
-                                    int n = fe.LastIndexOf('/');
-                                    string addfile = "";
+                                    int n = entryName.LastIndexOf('/');
+                                    string removePath = "";
                                     if (n >= 0)
-                                        addfile = fe.Substring(0, n + 1) + "remove_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + fe.Substring(n + 1);
+                                        removePath = entryName.Substring(0, n + 1) + "remove_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + entryName.Substring(n + 1);
                                     else
-                                        addfile = "remove_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + fe;
-                                    addfile = Path.Combine(Application.StartupPath, addfile);
-                                    File.Move(path, addfile);
-                                    undoMoves.Add(path, addfile);
+                                        removePath = "remove_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + entryName;
+                                    removePath = Path.Combine(Application.StartupPath, removePath);
+                                    File.Move(path, removePath);
+                                    undoMoves.Add(path, removePath);
                                 }
                             }
                             zfile.ExtractAll(Application.StartupPath);
@@ -196,20 +196,20 @@ namespace LorsaVex.Shell
                     }
                     catch (Exception ex2)
                     {
-                        foreach (var z in undoMoves)
+                        foreach (var undoMove in undoMoves)
                         {
                             try
                             {
-                                if (File.Exists(z.Key))
+                                if (File.Exists(undoMove.Key))
                                 {
-                                    File.Delete(z.Key);
+                                    File.Delete(undoMove.Key);
                                 }
-                                File.Move(z.Value, z.Key);
+                                File.Move(undoMove.Value, undoMove.Key);
                             }
                             catch (Exception) { }
                         }
-                        string ww = string.Format("De nieuwe hardware update is mislukt.\r\nHet uitpakken van de update gaat niet goed.\r\nNeem contact op met ElvirioSoftare voor meer informatie.");
-                        MessageBox.Show(ww.ToString());
+                        string errorMessage = string.Format("De nieuwe hardware update is mislukt.\r\nHet uitpakken van de update gaat niet goed.\r\nNeem contact op met ElvirioSoftare voor meer informatie.");
+                        MessageBox.Show(errorMessage);
                         throw new Exception("Fout bij uitpakken", ex2);
                     }
                 }
@@ -441,7 +441,7 @@ namespace LorsaVex.Shell
                     SizeF measure = dc.MeasureString(article.Description, drawFont, 100);
                     dc.DrawString(article.ArticleCount.ToString(), drawFont, drawBrush, left, verticalStep);
                     dc.DrawString(article.Description, drawFont, drawBrush, new RectangleF(new PointF(middle, verticalStep), new SizeF(100, 100)));
-                    dc.DrawString(RoundRight(article.Amount / (decimal)article.ArticleCount, 2), drawFont, drawBrush, new RectangleF(right - 100, verticalStep, 100, 20), strFormat);
+                    dc.DrawString(RoundRight(article.Amount / article.ArticleCount, 2), drawFont, drawBrush, new RectangleF(right - 100, verticalStep, 100, 20), strFormat);
                     dc.DrawString(RoundRight(article.Amount, 2), drawFont, drawBrush, new RectangleF(pos - 100, verticalStep, 100, 20), strFormat);
                     totalAmount += article.Amount;
 
@@ -580,13 +580,13 @@ namespace LorsaVex.Shell
 
                 for (int i = 0; i < data.printLines.Count; i++)
                 {
-                    var q = data.printLines[i];
+                    var line = data.printLines[i];
                     drawFont.Dispose();
-                    if (q.StartsWith("<b>"))
+                    if (line.StartsWith("<b>"))
                     {
-                        q = q.Substring(3);
-                        if (q.EndsWith("</b>"))
-                            q = q.Substring(0, q.Length - 4);
+                        line = line.Substring(3);
+                        if (line.EndsWith("</b>"))
+                            line = line.Substring(0, line.Length - 4);
                         drawFont = new Font(fontName, fontSize, FontStyle.Bold);
                     }
                     else
@@ -596,13 +596,13 @@ namespace LorsaVex.Shell
                         else
                             drawFont = new Font(fontName, fontSize, FontStyle.Regular);
                     }
-                    if (q == "----------")
+                    if (line == "----------")
                     {
                         dc.DrawLine(blackPen, 0, verticalStep, 280, verticalStep);
                     }
                     else
                     {
-                        dc.DrawString(q, drawFont, drawBrush, left, verticalStep);
+                        dc.DrawString(line, drawFont, drawBrush, left, verticalStep);
                     }
                     verticalStep += verticalMove;
                 }

@@ -163,7 +163,7 @@ namespace LorsaVex.Shell
                 SendMessageToVO("voMessage:" + JsonConvert.SerializeObject(new voMessage(stap + ": " + ex.Message, "info")));
             }
             DateTime eindTijd = DateTime.Now;
-            double rt = (eindTijd - startTijd).TotalMilliseconds;
+            double duur = (eindTijd - startTijd).TotalMilliseconds;
 
             return MemberId;
         }

@@ -104,8 +104,8 @@ namespace LorsaVex.Shell
                         }
                     }
                     browserProcess.StartInfo.Arguments = string.Format("{0}/{1}{2} --new-window", Functions.url_VO, hardwareId, TokenString);
-                    bool tryGoogleChrome = true;
-                    if (tryGoogleChrome)
+                    bool browserNotStarted = true;
+                    if (browserNotStarted)
                     {
                         try
                         {
@@ -116,13 +116,13 @@ namespace LorsaVex.Shell
                             }
                             browserProcess.StartInfo.FileName = processFilename;
                             browserProcess.Start();
-                            tryGoogleChrome = false;
+                            browserNotStarted = false;
                         }
                         catch (Exception ex)
                         {
                         }
                     }
-                    if (tryGoogleChrome)
+                    if (browserNotStarted)
                     {
                         try
                         {
@@ -130,13 +130,13 @@ namespace LorsaVex.Shell
                             processFilename = @"chrome.exe";
                             browserProcess.StartInfo.FileName = processFilename;
                             browserProcess.Start();
-                            tryGoogleChrome = false;
+                            browserNotStarted = false;
                         }
                         catch (Exception ex)
                         {
                         }
                     }
-                    if (tryGoogleChrome)
+                    if (browserNotStarted)
                     {
                         try
                         {
@@ -144,13 +144,13 @@ namespace LorsaVex.Shell
                             processFilename = @"msedge.exe";
                             browserProcess.StartInfo.FileName = processFilename;
                             browserProcess.Start();
-                            tryGoogleChrome = false;
+                            browserNotStarted = false;
                         }
                         catch (Exception ex)
                         {
                         }
                     }
-                    if (tryGoogleChrome)
+                    if (browserNotStarted)
                     {
                         MessageBox.Show("LorsaVex met hardware kan geen geschikte browser vinden om op te starten");
                         allowClose = true;
@@ -230,9 +230,9 @@ namespace LorsaVex.Shell
                     }
                     int Baudrate;
                     int.TryParse(reader.Element("Baudrate")?.Value ?? "0", out Baudrate);
-                    string parity1 = reader.Element("Parity")?.Value;
+                    string parityValue = reader.Element("Parity")?.Value;
                     Parity parity = Parity.None;
-                    switch (parity1)
+                    switch (parityValue)
                     {
                         case "Even":
                             parity = Parity.Even;
@@ -250,8 +250,8 @@ namespace LorsaVex.Shell
                     int DataBits;
                     int.TryParse(reader.Element("Databits")?.Value ?? "8", out DataBits);
                     StopBits stopbits = StopBits.One;
-                    string stopBits = reader.Element("Stopbits")?.Value;
-                    switch (stopBits)
+                    string stopBitsValue = reader.Element("Stopbits")?.Value;
+                    switch (stopBitsValue)
                     {
                         case "0":
                             stopbits = StopBits.None;
