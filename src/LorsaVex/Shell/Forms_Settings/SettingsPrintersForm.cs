@@ -29,8 +29,8 @@ namespace LorsaVex.Shell.Forms_Settings
                 textBoxPaperName.Text = Functions.GetElementValue(cashDrawer, "CashDrawerPrinterPaperName");
                 int.TryParse(Functions.GetElementValue(cashDrawer, "CashDrawerPrinterPaperWidth"), out int width);
                 int.TryParse(Functions.GetElementValue(cashDrawer, "CashDrawerPrinterPaperHeight"), out int height);
-                numericUpDownPaperWidth.Value = Math.Min(Math.Max(width, 0), (int)numericUpDownPaperWidth.Maximum);
-                numericUpDownPaperHeight.Value = Math.Min(Math.Max(height, 0), (int)numericUpDownPaperHeight.Maximum);
+                numericUpDownPaperWidth.Value = Math.Min(Math.Max(width, 0), numericUpDownPaperWidth.Maximum);
+                numericUpDownPaperHeight.Value = Math.Min(Math.Max(height, 0), numericUpDownPaperHeight.Maximum);
             }
             catch (Exception ex)
             {
