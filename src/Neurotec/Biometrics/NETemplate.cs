@@ -197,11 +197,11 @@ namespace Neurotec.Biometrics
 		[CLSCompliant(false)]
 		public static int Unpack(IntPtr pBuffer, int bufferSize, out byte majorVersion, out byte minorVersion, out uint size, out byte headerSize, out IntPtr[] pRecords, out int[] recordSizes)
 		{
-			UIntPtr sSize = (UIntPtr)bufferSize;
+			UIntPtr nativeBufferSize = (UIntPtr)bufferSize;
 			int recordCount;
 			IntPtr[] recs = new IntPtr[MaxRecordCount];
 			UIntPtr[] sizes = new UIntPtr[MaxRecordCount];
-			NResult.Check(NETemplateUnpack(pBuffer, sSize, out majorVersion, out minorVersion, out size, out headerSize, out recordCount, recs, sizes));
+			NResult.Check(NETemplateUnpack(pBuffer, nativeBufferSize, out majorVersion, out minorVersion, out size, out headerSize, out recordCount, recs, sizes));
 			pRecords = new IntPtr[recordCount];
 			recordSizes = new int[recordCount];
 			for (int i = 0; i != recordCount; i++)

@@ -244,14 +244,14 @@ namespace Neurotec.Biometrics
 			UIntPtr ubufferSize = new UIntPtr((uint)bufferSize);
 			int count;
 			IntPtr[] lpRecords = new IntPtr[MaxRecordCount];
-			UIntPtr[] recSize = new UIntPtr[MaxRecordCount];
-			NResult.Check(NFTemplateUnpack(pBuffer, ubufferSize, out isPalm, out majorVersion, out minorVersion, out size, out headerSize, out count, lpRecords, recSize));
+			UIntPtr[] localRecordSizes = new UIntPtr[MaxRecordCount];
+			NResult.Check(NFTemplateUnpack(pBuffer, ubufferSize, out isPalm, out majorVersion, out minorVersion, out size, out headerSize, out count, lpRecords, localRecordSizes));
 			pRecords = new IntPtr[count];
 			recordSizes = new int[count];
 			for (int i = 0; i != count; i++)
 			{
 				pRecords[i] = lpRecords[i];
-				recordSizes[i] = (int)recSize[i].ToUInt32();
+				recordSizes[i] = (int)localRecordSizes[i].ToUInt32();
 			}
 			return count;
 		}

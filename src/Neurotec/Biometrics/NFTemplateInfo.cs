@@ -80,8 +80,8 @@ namespace Neurotec.Biometrics
 
 			internal void Dispose()
 			{
-				int countVal = Items.Count;
-				for (int i = 0; i != countVal; i++)
+				int count = Items.Count;
+				for (int i = 0; i != count; i++)
 				{
 					RecordInfo item = (RecordInfo)Items[i];
 					item.owner = null;

@@ -191,12 +191,12 @@ namespace Neurotec.Biometrics
 
         public static NLRecord FromHandle(IntPtr handle, bool ownsHandle)
         {
-            NLRecord pr = new NLRecord(handle, false);
+            NLRecord record = new NLRecord(handle, false);
             if (ownsHandle)
             {
-                pr.ClaimHandle();
+                record.ClaimHandle();
             }
-            return pr;
+            return record;
         }
 
 	    #endregion

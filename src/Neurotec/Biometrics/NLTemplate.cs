@@ -209,9 +209,9 @@ namespace Neurotec.Biometrics
 			GCHandle bufferHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 			try
 			{
-				UIntPtr temp;
-				NResult.Check(NLTemplatePack(recordCount, pRecords, nativeRecordSizes, bufferHandle.AddrOfPinnedObject(), size, out temp));
-				if (size != temp) throw new Exception("Packed and calculated size of NLTemplate do not match");
+				UIntPtr packedSize;
+				NResult.Check(NLTemplatePack(recordCount, pRecords, nativeRecordSizes, bufferHandle.AddrOfPinnedObject(), size, out packedSize));
+				if (size != packedSize) throw new Exception("Packed and calculated size of NLTemplate do not match");
 			}
 			finally
 			{

@@ -252,16 +252,16 @@ namespace Neurotec.Biometrics
 				throw new ArgumentOutOfRangeException("palmsTemplateSize", "palmsTemplateSize is less than zero");
 			}
 			
-			UIntPtr hFingers = new UIntPtr((uint)fingersTemplateSize), hFaces = new UIntPtr((uint)facesTemplateSize), hIrises = new UIntPtr((uint)irisesTemplateSize), hPalms = new UIntPtr((uint)palmsTemplateSize);
+			UIntPtr nativeFingersSize = new UIntPtr((uint)fingersTemplateSize), nativeFacesSize = new UIntPtr((uint)facesTemplateSize), nativeIrisesSize = new UIntPtr((uint)irisesTemplateSize), nativePalmsSize = new UIntPtr((uint)palmsTemplateSize);
 			UIntPtr size;
-			NResult.Check(NTemplateCalculateSize(hFingers, hFaces, hIrises, hPalms, out size));
+			NResult.Check(NTemplateCalculateSize(nativeFingersSize, nativeFacesSize, nativeIrisesSize, nativePalmsSize, out size));
 
 			byte[] buffer = new byte[(int)size.ToUInt32()];
 			GCHandle hBuffer = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 			try
 			{
 				UIntPtr saveSize;
-				NResult.Check(NTemplatePack(pFingersTemplate, hFingers, pFacesTemplate, hFaces, pIrisesTemplate, hIrises, pPalmsTemplate, hPalms, hBuffer.AddrOfPinnedObject(), size, out saveSize));
+				NResult.Check(NTemplatePack(pFingersTemplate, nativeFingersSize, pFacesTemplate, nativeFacesSize, pIrisesTemplate, nativeIrisesSize, pPalmsTemplate, nativePalmsSize, hBuffer.AddrOfPinnedObject(), size, out saveSize));
 				if (size != saveSize)
 				{
 					throw new Exception("Packed and calculated size of NTemplate do not match");
@@ -325,12 +325,12 @@ namespace Neurotec.Biometrics
 		/// <param name="palmsTemplateSize">Palm template size in bytes.</param>
 		public static void Unpack(IntPtr pBuffer, int bufferSize, out byte majorVersion, out byte minorVersion, out uint size, out byte headerSize, out IntPtr pFingersTemplate, out int fingersTemplateSize, out IntPtr pFacesTemplate, out int facesTemplateSize, out IntPtr pIrisesTemplate, out int irisesTemplateSize, out IntPtr pPalmsTemplate, out int palmsTemplateSize)
 		{
-			UIntPtr hFingers, hFaces, hIrises, hPalms;
-			NResult.Check(NTemplateUnpack(pBuffer, new UIntPtr((uint)bufferSize), out majorVersion, out minorVersion, out size, out headerSize, out pFingersTemplate, out hFingers, out pFacesTemplate, out hFaces, out pIrisesTemplate, out hIrises, out pPalmsTemplate, out hPalms));
-			fingersTemplateSize = (int)hFingers.ToUInt32();
-			facesTemplateSize = (int)hFaces.ToUInt32();
-			irisesTemplateSize = (int)hIrises.ToUInt32();
-			palmsTemplateSize = (int)hPalms.ToUInt32();
+			UIntPtr nativeFingersSize, nativeFacesSize, nativeIrisesSize, nativePalmsSize;
+			NResult.Check(NTemplateUnpack(pBuffer, new UIntPtr((uint)bufferSize), out majorVersion, out minorVersion, out size, out headerSize, out pFingersTemplate, out nativeFingersSize, out pFacesTemplate, out nativeFacesSize, out pIrisesTemplate, out nativeIrisesSize, out pPalmsTemplate, out nativePalmsSize));
+			fingersTemplateSize = (int)nativeFingersSize.ToUInt32();
+			facesTemplateSize = (int)nativeFacesSize.ToUInt32();
+			irisesTemplateSize = (int)nativeIrisesSize.ToUInt32();
+			palmsTemplateSize = (int)nativePalmsSize.ToUInt32();
 		}
 
 		/// <summary>
