@@ -6,7 +6,7 @@ using System.IO;
 namespace Neurotec.Biometrics
 {
 	/// <summary>
-	/// Neurotec Mathcer object.
+	/// Neurotec Matcher object.
 	/// </summary>
 	public sealed class NEMatcher: NObject
 	{

@@ -9,7 +9,7 @@ namespace Neurotec.Biometrics
 		private NesmMatchDetails owner;
 		private IntPtr pData;
 		private IrisMatchDetailsData data = new IrisMatchDetailsData();
-		private IrisNemMatchDetails nfmMatchDetails;
+		private IrisNemMatchDetails nemMatchDetails;
 
 		[StructLayout(LayoutKind.Sequential)]
 		private sealed class IrisMatchDetailsData
@@ -40,18 +40,18 @@ namespace Neurotec.Biometrics
 			this.owner = owner;
 			this.pData = pData;
 			Update();
-			pData = ((IntPtr)((long)pData + Marshal.SizeOf(typeof(IrisMatchDetailsData))));
+			pData = pData + Marshal.SizeOf(typeof(IrisMatchDetailsData));
 
-			nfmMatchDetails = data.NemMatchDetails == IntPtr.Zero ? null : new IrisNemMatchDetails(data.NemMatchDetails, owner);
+			nemMatchDetails = data.NemMatchDetails == IntPtr.Zero ? null : new IrisNemMatchDetails(data.NemMatchDetails, owner);
 		}
 
 		internal void Dispose()
 		{
-			if (nfmMatchDetails != null)
+			if (nemMatchDetails != null)
 			{
-				nfmMatchDetails.owner = null;
-				nfmMatchDetails.Dispose();
-				nfmMatchDetails = null;
+				nemMatchDetails.owner = null;
+				nemMatchDetails.Dispose();
+				nemMatchDetails = null;
 			}
 			data = null;
 		}
@@ -59,9 +59,9 @@ namespace Neurotec.Biometrics
 		internal void Update()
 		{
 			Marshal.PtrToStructure(pData, data);
-			if (nfmMatchDetails != null)
+			if (nemMatchDetails != null)
 			{
-				nfmMatchDetails.Update();
+				nemMatchDetails.Update();
 			}
 		}
 
@@ -88,7 +88,7 @@ namespace Neurotec.Biometrics
 			get
 			{
 				owner.CheckInternal();
-				return nfmMatchDetails;
+				return nemMatchDetails;
 			}
 		}
 	}

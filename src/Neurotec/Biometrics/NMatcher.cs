@@ -55,7 +55,7 @@ namespace Neurotec.Biometrics
 		public const ushort ParameterFacesMatchingThreshold = 210;
 
 		/// <summary>
-		/// Retrieves a native type object stored in native Briradex library.
+		/// Retrieves a native type object stored in native NMatchers library.
 		/// </summary>
 		/// <returns>A native type object.</returns>
 		[DllImport(NMatchers.DllName)]
@@ -443,8 +443,8 @@ namespace Neurotec.Biometrics
 		/// <value>Minimal number of matched fingers.</value>
 		public int FingersMinMatchedFingerCount
 		{
-			get { return (int)GetParameter(PartFingers, 201); }
-			set { SetParameter(PartFingers, 201, value); }
+			get { return (int)GetParameter(PartFingers, NfsMatcher.ParameterMinMatchedFingerCount); }
+			set { SetParameter(PartFingers, NfsMatcher.ParameterMinMatchedFingerCount, value); }
 		}
 
 		/// <summary>
@@ -453,8 +453,8 @@ namespace Neurotec.Biometrics
 		/// <value>Threshold value.</value>
 		public int FingersMinMatchedFingerCountThreshold
 		{
-			get { return (int)GetParameter(PartFingers, 202); }
-			set { SetParameter(PartFingers, 202, value); }
+			get { return (int)GetParameter(PartFingers, NfsMatcher.ParameterMinMatchedFingerCountThreshold); }
+			set { SetParameter(PartFingers, NfsMatcher.ParameterMinMatchedFingerCountThreshold, value); }
 		}
 
 		/// <summary>
@@ -463,8 +463,8 @@ namespace Neurotec.Biometrics
 		/// <value>Rotation angle in degrees /2.</value>
 		public byte FingersNfmMaximalRotation
 		{
-			get { return (byte)GetParameter(11, 201); }
-			set { SetParameter(11, 201, value); }
+			get { return (byte)GetParameter(11, NFMatcher.ParameterMaximalRotation); }
+			set { SetParameter(11, NFMatcher.ParameterMaximalRotation, value); }
 		}
 
 		/// <summary>
@@ -473,8 +473,8 @@ namespace Neurotec.Biometrics
 		/// <value>Matching speed.</value>
 		public NfmSpeed FingersNfmMatchingSpeed
 		{
-			get { return (NfmSpeed)GetParameter(11, 220); }
-			set { SetParameter(11, 220, (int)value); }
+			get { return (NfmSpeed)GetParameter(11, NFMatcher.ParameterMatchingSpeed); }
+			set { SetParameter(11, NFMatcher.ParameterMatchingSpeed, (int)value); }
 		}
 
 		/// <summary>
@@ -483,8 +483,8 @@ namespace Neurotec.Biometrics
 		/// <value>Selected mode.</value>
 		public uint FingersNfmMode
 		{
-			get { return (uint)GetParameter(11, 1000); }
-			set { SetParameter(11, 1000, value); }
+			get { return (uint)GetParameter(11, NFMatcher.ParameterMode); }
+			set { SetParameter(11, NFMatcher.ParameterMode, value); }
 		}
 
 		#endregion
@@ -497,8 +497,8 @@ namespace Neurotec.Biometrics
 		/// <value>Matching speed.</value>
 		public NlmSpeed FacesNlmMatchingSpeed
 		{
-			get { return (NlmSpeed)GetParameter(21, 10001); }
-			set { SetParameter(21, 10001, (int)value); }
+			get { return (NlmSpeed)GetParameter(21, NLMatcher.ParameterMatchingSpeed); }
+			set { SetParameter(21, NLMatcher.ParameterMatchingSpeed, (int)value); }
 		}
 
 
@@ -512,8 +512,8 @@ namespace Neurotec.Biometrics
 		/// <value>Matching speed.</value>
 		public NemSpeed IrisesNemMatchingSpeed
 		{
-			get { return (NemSpeed)GetParameter(31, 10001); }
-			set { SetParameter(31, 10001, (int)value); }
+			get { return (NemSpeed)GetParameter(31, NEMatcher.ParameterMatchingSpeed); }
+			set { SetParameter(31, NEMatcher.ParameterMatchingSpeed, (int)value); }
 		}
 
 		/// <summary>
@@ -522,8 +522,8 @@ namespace Neurotec.Biometrics
 		/// <value>Rotation angle in degrees /2.</value>
 		public byte IrisesNemMaximalRotation
 		{
-			get { return (byte)GetParameter(31, 10002); }
-			set { SetParameter(31, 10002, value); }
+			get { return (byte)GetParameter(31, NEMatcher.ParameterMaximalRotation); }
+			set { SetParameter(31, NEMatcher.ParameterMaximalRotation, value); }
 		}
 
 
@@ -537,8 +537,8 @@ namespace Neurotec.Biometrics
 		/// <value>Rotation angle in degrees /2.</value>
 		public byte PalmsNfmMaximalRotation
 		{
-			get { return (byte)GetParameter(41, 201); }
-			set { SetParameter(41, 201, value); }
+			get { return (byte)GetParameter(41, NFMatcher.ParameterMaximalRotation); }
+			set { SetParameter(41, NFMatcher.ParameterMaximalRotation, value); }
 		}
 
 		/// <summary>
@@ -547,8 +547,8 @@ namespace Neurotec.Biometrics
 		/// <value>Matching speed.</value>
 		public NfmSpeed PalmsNfmMatchingSpeed
 		{
-			get { return (NfmSpeed)GetParameter(41, 220); }
-			set { SetParameter(41, 220, (int)value); }
+			get { return (NfmSpeed)GetParameter(41, NFMatcher.ParameterMatchingSpeed); }
+			set { SetParameter(41, NFMatcher.ParameterMatchingSpeed, (int)value); }
 		}
 
 		#endregion

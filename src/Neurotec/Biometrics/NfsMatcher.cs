@@ -312,38 +312,38 @@ namespace Neurotec.Biometrics
 
 		public int MatchingThreshold
 		{
-			get { return (int)GetParameter(0, ParameterMatchingThreshold); }
-			set { SetParameter(0, ParameterMatchingThreshold, value); }
+			get { return (int)GetParameter(PartNone, ParameterMatchingThreshold); }
+			set { SetParameter(PartNone, ParameterMatchingThreshold, value); }
 		}
 
 		public int MinMatchedFingerCount
 		{
-			get { return (int)GetParameter(0, ParameterMinMatchedFingerCount); }
-			set { SetParameter(0, ParameterMinMatchedFingerCount, value); }
+			get { return (int)GetParameter(PartNone, ParameterMinMatchedFingerCount); }
+			set { SetParameter(PartNone, ParameterMinMatchedFingerCount, value); }
 		}
 
 		public int MinMatchedFingerCountThreshold
 		{
-			get { return (int)GetParameter(0, ParameterMinMatchedFingerCountThreshold); }
-			set { SetParameter(0, ParameterMinMatchedFingerCountThreshold, value); }
+			get { return (int)GetParameter(PartNone, ParameterMinMatchedFingerCountThreshold); }
+			set { SetParameter(PartNone, ParameterMinMatchedFingerCountThreshold, value); }
 		}
 
 		public byte NfmMaximalRotation
 		{
-			get { return (byte)GetParameter(PartNfm, 201); }
-			set { SetParameter(PartNfm, 201, value); }
+			get { return (byte)GetParameter(PartNfm, NFMatcher.ParameterMaximalRotation); }
+			set { SetParameter(PartNfm, NFMatcher.ParameterMaximalRotation, value); }
 		}
 
 		public NfmSpeed NfmMatchingSpeed
 		{
-			get { return (NfmSpeed)(int)GetParameter(PartNfm, 220); }
-			set { SetParameter(PartNfm, 220, (int) value); }
+			get { return (NfmSpeed)(int)GetParameter(PartNfm, NFMatcher.ParameterMatchingSpeed); }
+			set { SetParameter(PartNfm, NFMatcher.ParameterMatchingSpeed, (int) value); }
 		}
 
 		public uint NfmMode
 		{
-			get { return (uint)GetParameter(PartNfm, 1000); }
-			set { SetParameter(PartNfm, 1000, value); }
+			get { return (uint)GetParameter(PartNfm, NFMatcher.ParameterMode); }
+			set { SetParameter(PartNfm, NFMatcher.ParameterMode, value); }
 		}
 
 		#endregion
@@ -523,10 +523,10 @@ namespace Neurotec.Biometrics
 
 		public static NfsmMatchDetails Deserialize(Stream stream)
 		{
-			using (var hImpl = NStream.FromStream(stream, false))
+			using (var nStream = NStream.FromStream(stream, false))
 			{
 				IntPtr pMatchDetails;
-				NResult.Check(NfsmMatchDetailsDeserializeFromStream(hImpl.Handle, out pMatchDetails));
+				NResult.Check(NfsmMatchDetailsDeserializeFromStream(nStream.Handle, out pMatchDetails));
 				return new NfsmMatchDetails(pMatchDetails, true);
 			}
 		}
@@ -597,7 +597,7 @@ namespace Neurotec.Biometrics
 
 			internal void Dispose()
 			{
-				for (int i = 0, to0 = items.Length; i != to0; i++)
+				for (int i = 0, n = items.Length; i != n; i++)
 				{
 					items[i].Dispose();
 				}
@@ -605,7 +605,7 @@ namespace Neurotec.Biometrics
 			}
 			internal void Update()
 			{
-				for (int i = 0, to0 = items.Length; i != to0; i++)
+				for (int i = 0, n = items.Length; i != n; i++)
 				{
 					items[i].Update();
 				}
@@ -619,7 +619,7 @@ namespace Neurotec.Biometrics
 			public int IndexOf(NfsmFingerMatchDetails value)
 			{
 				owner.Check();
-				for (int i = 0, to0 = items.Length; i != to0; i++)
+				for (int i = 0, n = items.Length; i != n; i++)
 				{
 					if (items[i] == value)
 					{
@@ -659,7 +659,7 @@ namespace Neurotec.Biometrics
 				set
 				{
 					owner.Check();
-					throw new NotSupportedException(); ;
+					throw new NotSupportedException();
 				}
 			}
 
@@ -803,9 +803,9 @@ namespace Neurotec.Biometrics
 
 		public void Serialize(Stream stream)
 		{
-			using (var hImpl = NStream.FromStream(stream, false))
+			using (var nStream = NStream.FromStream(stream, false))
 			{
-				NResult.Check(NfsmMatchDetailsSerializeToStream(PData, hImpl.Handle));
+				NResult.Check(NfsmMatchDetailsSerializeToStream(PData, nStream.Handle));
 				GC.KeepAlive(this);
 			}
 		}

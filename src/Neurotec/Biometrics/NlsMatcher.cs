@@ -30,7 +30,7 @@ namespace Neurotec.Biometrics
 		public const ushort ParameterMatchingThreshold = 100;
 
 		/// <summary>
-		/// Retrieves a native type object stored in native Briradex library. 
+		/// Retrieves a native type object stored in native NMatchers library. 
 		/// </summary>
 		/// <returns>A native type object.</returns>
 		[DllImport(NMatchers.DllName)]
@@ -389,8 +389,8 @@ namespace Neurotec.Biometrics
 		/// <value>Matching speed.</value>
 		public NlmSpeed MatchingSpeed
 		{
-			get { return (NlmSpeed)GetParameter(PartNlm, 10001); }
-			set { SetParameter(PartNlm, 10001, (int)value); }
+			get { return (NlmSpeed)GetParameter(PartNlm, NLMatcher.ParameterMatchingSpeed); }
+			set { SetParameter(PartNlm, NLMatcher.ParameterMatchingSpeed, (int)value); }
 		}
 
 		#endregion

@@ -30,7 +30,7 @@ namespace Neurotec.Biometrics
 			this.owner = owner;
 			this.pData = pData;
 			Update();
-			pData = (IntPtr)((long)pData + Marshal.SizeOf(typeof(FaceMatchDetailsData)));
+			pData = pData + Marshal.SizeOf(typeof(FaceMatchDetailsData));
 		}
 
 		internal void Dispose()
