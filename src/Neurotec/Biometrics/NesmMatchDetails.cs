@@ -1,173 +1,101 @@
 using System;
 using System.Runtime.InteropServices;
+using System.IO;
 
 namespace Neurotec.Biometrics
 {
-	public partial class NesmMatchDetails : NInfoObject
+	public partial class NesmMatchDetails
 	{
-		#region Public class
-		[Serializable]
-		public sealed class NesmIrisMatchDetailsCollection : System.Collections.IList
+		#region Public methods
+
+		[DllImport("NMatchers")]
+		private static extern NResult NesmMatchDetailsDeserialize([In] IntPtr buffer, [In] UIntPtr bufferLength, out IntPtr pMatchDetails);
+
+		public static NesmMatchDetails Deserialize(IntPtr buffer, int bufferLength)
 		{
-			private NesmMatchDetails owner;
-			private NesmIrisMatchDetails[] items;
-
-			internal NesmIrisMatchDetailsCollection(NesmMatchDetails owner)
-			{
-				this.owner = owner;
-				int count = owner.data.IrisCount;
-				items = new NesmIrisMatchDetails[count];
-				IntPtr ptr = owner.data.Irises;
-				for (int i = 0; i != count; i++)
-				{
-					items[i] = new NesmIrisMatchDetails(ref ptr, owner);
-				}
-			}
-
-			internal void Dispose()
-			{
-				for (int i = 0, n = items.Length; i != n; i++)
-					items[i].Dispose();
-				items = null;
-			}
-
-			internal void Update()
-			{
-				for (int i = 0, n = items.Length; i != n; i++)
-					items[i].Update();
-			}
-
-			public bool Contains(NesmIrisMatchDetails value)
-			{
-				return (IndexOf(value) != -1);
-			}
-
-			public int IndexOf(NesmIrisMatchDetails value)
-			{
-				owner.Check();
-				for (int i = 0, n = items.Length; i != n; i++)
-				{
-					if (items[i] == value)
-					{
-						return i;
-					}
-				}
-				return -1;
-			}
-
-			#region IList Members
-
-			public NesmIrisMatchDetails this[int index]
-			{
-				get
-				{
-					owner.Check();
-					return items[index];
-				}
-			}
-
-			bool System.Collections.IList.IsReadOnly
-			{
-				get { owner.Check(); return true; }
-			}
-
-			object System.Collections.IList.this[int index]
-			{
-				get { return this[index]; }
-				set { owner.Check(); throw new NotSupportedException(); }
-			}
-
-			void System.Collections.IList.RemoveAt(int index)
-			{
-				owner.Check();
-				throw new NotSupportedException();
-			}
-
-			void System.Collections.IList.Insert(int index, object value)
-			{
-				owner.Check();
-				throw new NotSupportedException();
-			}
-
-			void System.Collections.IList.Remove(object value)
-			{
-				owner.Check();
-				throw new NotSupportedException();
-			}
-
-			bool System.Collections.IList.Contains(object value)
-			{
-				owner.Check();
-				return Contains((NesmIrisMatchDetails)value);
-			}
-
-			void System.Collections.IList.Clear()
-			{
-				owner.Check();
-				throw new NotSupportedException();
-			}
-
-			int System.Collections.IList.IndexOf(object value)
-			{
-				return IndexOf((NesmIrisMatchDetails)(value));
-			}
-
-			int System.Collections.IList.Add(object value)
-			{
-				owner.Check();
-				throw new NotSupportedException();
-			}
-
-			bool System.Collections.IList.IsFixedSize
-			{
-				get { owner.Check(); return true; }
-			}
-
-			#endregion
-
-			#region ICollection Members
-
-			bool System.Collections.ICollection.IsSynchronized
-			{
-				get { owner.Check(); return false; }
-			}
-
-			public int Count
-			{
-				get { owner.Check(); return items.Length; }
-			}
-
-			void System.Collections.ICollection.CopyTo(Array array, int index)
-			{
-				owner.Check();
-				items.CopyTo(array, index);
-			}
-
-			object System.Collections.ICollection.SyncRoot
-			{
-				get { owner.Check(); return items; }
-			}
-
-			#endregion
-
-			#region IEnumerable Members
-
-			public System.Collections.IEnumerator GetEnumerator()
-			{
-				owner.Check();
-				return items.GetEnumerator();
-			}
-
-			#endregion
+			if (bufferLength < 0) throw new ArgumentOutOfRangeException("bufferLength", "bufferLength is less than zero");
+			IntPtr pMatchDetails;
+			NResult.Check(NesmMatchDetailsDeserialize(buffer, new UIntPtr((uint)bufferLength), out pMatchDetails));
+			return new NesmMatchDetails(pMatchDetails, true);
 		}
 
-		[StructLayout(LayoutKind.Sequential)]
-		protected sealed class MatchDetailsData
+		public static NesmMatchDetails Deserialize(byte[] buffer)
 		{
-			internal int Score;
-			internal int IrisCount;
-			internal IntPtr Irises = IntPtr.Zero;
+			if (buffer == null) throw new ArgumentNullException("buffer");
+
+			GCHandle bufferHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+			try
+			{
+				return Deserialize(bufferHandle.AddrOfPinnedObject(), buffer.Length);
+			}
+			finally
+			{
+				bufferHandle.Free();
+			}
 		}
+
+		[DllImport("NMatchers")]
+		private static extern NResult NesmMatchDetailsDeserializeFromStream([In] IntPtr hStream, out IntPtr pMatchDetails);
+		
+		public static NesmMatchDetails Deserialize(Stream stream)
+		{
+			using (NStream nStream = NStream.FromStream(stream, false))
+			{
+				IntPtr hMatchDetails;
+				NResult.Check(NesmMatchDetailsDeserializeFromStream(nStream.Handle, out hMatchDetails));
+				return new NesmMatchDetails(hMatchDetails, true);
+			}
+		}
+		#endregion
+
+		#region Protected and internal constructors
+
+		protected internal NesmMatchDetails(IntPtr pData, bool ownsData) : base(pData, ownsData)
+		{
+			Update();
+			irises = new NesmIrisMatchDetailsCollection(this);
+		}
+
+		#endregion
+
+		#region Protected and internal methods
+
+		internal void CheckInternal()
+		{
+			Check();
+		}
+
+		internal void Update()
+		{
+			UpdateData(data);
+			if (irises != null) irises.Update();
+		}
+		#endregion
+
+		#region Protected Properties
+
+		internal IntPtr PData
+		{
+			get { return base.PData; }
+		}
+
+		protected override void FreeData(IntPtr pData)
+		{
+			NesmMatchDetailsFree(pData);
+		}
+
+		protected override void ResetData()
+		{
+			data = null;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing) irises.Dispose();
+			irises = null;
+			base.Dispose(disposing);
+		}
+
 		#endregion
 	}
 }
